@@ -259,6 +259,7 @@ public class GameControll : MonoBehaviour {
 		PlayerControll.me_live_current = 100;
 		PlayerControll.move_dir = Vector3.zero;
 		PlayerControll.look_dir = Vector3.zero;
+		PlayerControll.speed = 3.5f;
 
 		spawned = 1;
 		DontDestroyOnLoad(this.gameObject);
