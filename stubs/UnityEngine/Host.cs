@@ -43,7 +43,7 @@ namespace UnityEngine
             {
                 if (c.done) continue;
                 if (!c.owner || !c.owner.go.activeInHierarchy) { c.done = true; continue; }
-                if (c.frame == frame || c.wait is Coroutine w && !w.done || c.wait is WaitForSeconds && Time.time < c.until) continue;
+                if (c.frame == frame || c.wait is Coroutine w && !w.done || c.wait is WaitForSeconds && Time.time + 1e-5f < c.until) continue;
                 c.Step();
             }
             routines.RemoveAll(c => c.done);
