@@ -58,7 +58,7 @@ namespace UnityEngine
         // Destroys every object and resets time, input, screen, prefs and network. Scenes stay.
         public static void Reset()
         {
-            foreach (var g in objects) g.Kill();
+            foreach (var g in objects.ToArray()) if (!g.dead) g.Kill();
             objects.Clear(); doomed.Clear(); routines.Clear(); Errors.Clear();
             fixedTime = 0; frame = 0;
             Time.scaled = Time.unscaled = 0;

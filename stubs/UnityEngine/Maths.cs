@@ -164,6 +164,7 @@ namespace UnityEngine
     {
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Clamp01(float t) { return t < 0 ? 0 : t > 1 ? 1 : t; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
     }

@@ -180,6 +180,7 @@ namespace UnityEngine
 
         internal override void Kill()
         {
+            foreach (var c in comps.ToArray()) if (c is Behaviour b && b.awoken && !b.dead) Host.Call(b, "OnDestroy");
             dead = true;
             foreach (var c in comps) c.dead = true;
             foreach (var ch in transform.children.ToArray()) ch.gameObject.Kill();
@@ -209,7 +210,12 @@ namespace UnityEngine
         public override string name { get { return go.name; } set { go.name = value; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        internal override void Kill() { dead = true; go.comps.Remove(this); }
+        internal override void Kill()
+        {
+            if (this is Behaviour b && b.awoken) Host.Call(b, "OnDestroy");
+            dead = true;
+            go.comps.Remove(this);
+        }
     }
 
     public class Transform : Component
