@@ -7,17 +7,13 @@ namespace UnityEngine
 {
     public enum RPCMode { Server, Others, OthersBuffered, All, AllBuffered }
     public enum NetworkDisconnection { LostConnection, Disconnected }
-    public enum NetworkConnectionError { NoError, ConnectionFailed }
+    public enum NetworkConnectionError { NoError }
 
     [AttributeUsage(AttributeTargets.Method)] public sealed class RPC : Attribute { }
 
     public struct NetworkPlayer
     {
         public string ipAddress;
-        public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.ipAddress == b.ipAddress; }
-        public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return !(a == b); }
-        public override bool Equals(object o) { return o is NetworkPlayer p && p == this; }
-        public override int GetHashCode() { return (ipAddress ?? "").GetHashCode(); }
     }
 
     public struct NetworkViewID
@@ -30,10 +26,7 @@ namespace UnityEngine
         public override string ToString() { return "ViewID " + id; }
     }
 
-    public struct NetworkMessageInfo
-    {
-        public NetworkPlayer sender;
-    }
+    public struct NetworkMessageInfo { }
 
     public static class Network
     {
@@ -110,7 +103,7 @@ namespace UnityEngine
 
         public void RPC(string name, NetworkPlayer target, params object[] args)
         {
-            if (target == Network.player) Call(name, args);
+            if (target.ipAddress == Network.player.ipAddress) Call(name, args);
         }
 
         void Call(string name, object[] args)

@@ -24,7 +24,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object o) { return o is Object x ? this == x : o == null && dead; }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name; }
 
         public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
@@ -80,7 +79,7 @@ namespace UnityEngine
         {
             for (var t = s.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly)
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly)
                         f.SetValue(d, Map(f.GetValue(s), map));
         }
 
@@ -163,12 +162,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal Component GetComponent(Type type)
-        {
-            foreach (var c in comps) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
         public T GetComponentInChildren<T>()
         {
             var r = GetComponent<T>();
@@ -228,7 +221,6 @@ namespace UnityEngine
 
         public Transform parent { get { return par; } set { SetParent(value, true); } }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = position, scale = lossyScale;
@@ -246,7 +238,7 @@ namespace UnityEngine
             if (!was && go.activeInHierarchy) go.Activate();
         }
 
-        public Vector3 lossyScale { get { return par == null ? localScale : Vector3.Scale(par.lossyScale, localScale); } }
+        internal Vector3 lossyScale { get { return par == null ? localScale : Vector3.Scale(par.lossyScale, localScale); } }
 
         public Vector3 position
         {
@@ -260,7 +252,7 @@ namespace UnityEngine
             set { localRotation = par == null ? value : Quaternion.Inverse(par.rotation) * value; }
         }
 
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }

@@ -144,8 +144,6 @@ namespace UnityEngine
     // A perspective camera at its transform, field of view 60, aspect from Screen.
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
-
         public static Camera main
         {
             get
@@ -162,7 +160,7 @@ namespace UnityEngine
             }
         }
 
-        float Tan { get { return (float)Math.Tan(fieldOfView * Math.PI / 360.0); } }
+        float Tan { get { return (float)Math.Tan(Math.PI / 6); } }
         float Aspect { get { return (float)Screen.width / Screen.height; } }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
