@@ -1,4 +1,3 @@
-using UnityEngine;
 using Soomla.Store;
 
 namespace Soomla.Store.Mine
