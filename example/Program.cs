@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The example host: starts the game in its first scene and runs commands from the arguments or,
+/// with none, from standard input, one a line. It prints the chat whenever it changes.
+/// </summary>
+public static class Program
+{
+	static string chat = string.Empty;
+
+	public static void Main(string[] args)
+	{
+		Scenes.Register();
+		Application.LoadLevel(Scenes.First);
+		foreach (string line in args.Length > 0 ? args : Lines())
+		{
+			if (line.Trim() != string.Empty)
+			{
+				Run(line.Trim().Split(' '));
+			}
+		}
+	}
+
+	static IEnumerable<string> Lines()
+	{
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			yield return line;
+		}
+	}
+
+	static void Run(string[] w)
+	{
+		string rest = string.Join(" ", w, 1, w.Length - 1);
+		switch (w[0])
+		{
+			case "frames":
+				for (int i = int.Parse(w[1]); i > 0; i--)
+				{
+					Host.Frame();
+					Chat();
+				}
+				break;
+			case "click":
+				GameObject go = Find(rest);
+				if (go && go.GetComponent<Toggle>())
+				{
+					go.GetComponent<Toggle>().isOn = !go.GetComponent<Toggle>().isOn;
+				}
+				else if (go)
+				{
+					go.GetComponent<Button>().onClick.Invoke();
+				}
+				break;
+			case "type":
+				go = Find(w[1]);
+				if (go)
+				{
+					go.GetComponent<InputField>().text = string.Join(" ", w, 2, w.Length - 2);
+				}
+				break;
+			case "set":
+				go = Find(w[1]);
+				if (go)
+				{
+					go.GetComponent<Slider>().value = Number(w[2]);
+				}
+				break;
+			case "mouse":
+				Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
+				Input.SetMouseButton(0, w[3] == "down");
+				break;
+			case "touch":
+				Input.SetTouch(int.Parse(w[1]), new Vector2(Number(w[2]), Number(w[3])), (TouchPhase)Enum.Parse(typeof(TouchPhase), w[4], true));
+				break;
+			case "key":
+				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w[2] == "down");
+				break;
+			case "show":
+				go = Find(rest);
+				if (go)
+				{
+					Show(go.transform);
+				}
+				break;
+			case "scene":
+				Console.WriteLine("scene: " + Application.loadedLevelName);
+				break;
+			default:
+				Console.WriteLine("unknown command: " + w[0]);
+				break;
+		}
+	}
+
+	static GameObject Find(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (!go)
+		{
+			Console.WriteLine("not found: " + name);
+		}
+		return go;
+	}
+
+	static float Number(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	static void Show(Transform t)
+	{
+		if (!t.gameObject.activeInHierarchy)
+		{
+			return;
+		}
+		Text text = t.GetComponent<Text>();
+		if (text && text.text != string.Empty)
+		{
+			Console.WriteLine((t.name == "Text" ? t.parent.name : t.name) + ": " + text.text.Replace("\n", " | "));
+		}
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Show(t.GetChild(i));
+		}
+	}
+
+	static void Chat()
+	{
+		GameObject go = GameObject.Find("DebugChat");
+		Text text = go ? go.GetComponentInChildren<Text>() : null;
+		string now = text ? text.text.TrimEnd('\n') : chat;
+		if (now != chat)
+		{
+			chat = now;
+			Console.WriteLine("chat: " + chat.Replace("\n", " | "));
+		}
+	}
+}

@@ -1,0 +1,308 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using Soomla.Store.Mine;
+
+/// <summary>
+/// The game's scenes as the editor saved them: each holds the objects its scripts bind, find or
+/// look up, wired the same way. Roots stay inactive until the scene is built, so every script
+/// wakes with its fields set.
+/// </summary>
+public static class Scenes
+{
+	public const string First = "Intro";
+
+	static List<GameObject> roots = new List<GameObject>();
+
+	public static void Register()
+	{
+		Host.Scenes[First] = Intro;
+		Host.Scenes["LevelManager"] = Menu;
+		Host.Scenes["Gameroom"] = Game;
+		for (int i = 0; i < 6; i++)
+		{
+			Host.Scenes["World " + i] = Game;
+		}
+		Host.Scenes["Shop"] = Shop;
+		Host.Scenes["World Creator"] = Creator;
+	}
+
+	static GameObject Go(string name, Transform parent = null)
+	{
+		GameObject go = new GameObject(name);
+		if (parent)
+		{
+			go.transform.SetParent(parent, false);
+		}
+		else
+		{
+			go.SetActive(false);
+			roots.Add(go);
+		}
+		return go;
+	}
+
+	static T Add<T>(string name, Transform parent = null) where T : Component
+	{
+		return Go(name, parent).AddComponent<T>();
+	}
+
+	static GameObject Off(GameObject go)
+	{
+		go.SetActive(false);
+		return go;
+	}
+
+	static Button Btn(string name, Transform parent, UnityAction call)
+	{
+		Button b = Add<Button>(name, parent);
+		Add<Text>("Text", b.transform);
+		if (call != null)
+		{
+			b.onClick.AddListener(call);
+		}
+		return b;
+	}
+
+	static GameObject Cam(Vector3 position, Vector3 angles)
+	{
+		GameObject cam = Go("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.transform.position = position;
+		cam.transform.localEulerAngles = angles;
+		return cam;
+	}
+
+	static GameObject Prefab(string name, Transform parent = null)
+	{
+		GameObject go = Object.Instantiate(Resources.Load(name)) as GameObject;
+		go.name = name;
+		if (parent)
+		{
+			go.transform.SetParent(parent, false);
+		}
+		return go;
+	}
+
+	// Activates the roots in the order they were made, then the given ones.
+	static void Wake(params GameObject[] last)
+	{
+		foreach (GameObject go in last)
+		{
+			roots.Remove(go);
+		}
+		roots.AddRange(last);
+		foreach (GameObject go in roots)
+		{
+			go.SetActive(true);
+		}
+		roots.Clear();
+	}
+
+	static void Intro()
+	{
+		GameObject ex = Go("BigExplosion");
+		ex.tag = "Big Explosion";
+		ex.AddComponent<Rigidbody>();
+		Add<ParticleSystem>("Fire", ex.transform);
+		Add<ParticleSystem>("Smoke", ex.transform);
+		Off(Go("Burst", ex.transform));
+		ex.AddComponent<BigExplosion>().force = new Vector3(0f, 12f, 3f);
+		Transform canvas = Go("Canvas").transform;
+		Off(Add<Text>("Title", canvas).gameObject);
+		Off(Add<Text>("Tap", canvas).gameObject);
+		Wake();
+	}
+
+	static void Menu()
+	{
+		Transform levels = Prefab("Level Settings").transform;
+		Prefab("Story Settings");
+		CameraMove move = Cam(new Vector3(0f, 6f, -12f), Vector3.zero).AddComponent<CameraMove>();
+		move.points = new List<Vector3> { new Vector3(0f, 6f, -12f), new Vector3(12f, 6f, 0f), new Vector3(0f, 6f, 12f), new Vector3(-12f, 6f, 0f) };
+		move.look_points = new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
+		move.speed = 0.1f;
+		Go("Box").AddComponent<BoxControll>();
+		Receiver receiver = Add<Receiver>("Receiver");
+		GameObject chat = Go("DebugChat");
+		Go("Background", chat.transform);
+		chat.AddComponent<DebugChat>();
+		GameObject music = Go("Music");
+		music.AddComponent<AudioSource>();
+		music.AddComponent<MusicControll>().clips = new List<AudioClip> { Clip("Menu"), Clip("Gameroom"), Clip("World") };
+
+		GameObject g = Go("GameControll");
+		g.tag = "GameControll";
+		g.AddComponent<LevelData>();
+		g.AddComponent<StoryData>();
+		GameControll c = g.AddComponent<GameControll>();
+		c.receiver = receiver;
+		c.grass_big = new Material("grass_big");
+		c.floor_big = new Material("floor_big");
+
+		Transform canvas = Go("Canvas").transform;
+		c.black_panel = Add<RawImage>("BlackPanel", canvas).gameObject;
+		c.button_free_play = Btn("ButtonFreePlay", canvas, () => c.SetFreePlay()).gameObject;
+		c.button_story_play = Btn("ButtonStoryPlay", canvas, () => c.SetStoryPlay()).gameObject;
+		Transform free = Go("FreePlay", canvas).transform;
+		c.gameObject_free_play = free.gameObject;
+		for (int i = 0; i < levels.childCount; i++)
+		{
+			int n = i;
+			Btn("ButtonLevel " + (i + 1), free, () => c.SetLevel(n));
+		}
+		for (int i = 0; i < 6; i++)
+		{
+			int n = i;
+			Btn("ButtonWorld " + (i + 1), free, () => c.SetWorld(n));
+		}
+		c.coop_toggle = Add<Toggle>("CoopToggle", free);
+		c.versus_toggle = Add<Toggle>("VersusToggle", free);
+		Transform story = Go("StoryPlay", canvas).transform;
+		c.gameObject_story_play = story.gameObject;
+		c.button_capture_the_flag = Btn("ButtonCaptureTheFlag", story, () => c.SetCaptureTheFlag());
+		c.button_story = Btn("ButtonStory", story, () => c.SetStory());
+		c.scores_info_capture = Go("ScoresCapture", story).transform;
+		Btn("ButtonScore", c.scores_info_capture, null);
+		c.scores_info_story = Go("ScoresStory", story).transform;
+		Btn("ButtonScore", c.scores_info_story, null);
+
+		c.panel_black_all = Add<Image>("PanelBlackAll", canvas);
+		Off(c.panel_black_all.gameObject);
+		c.coins_text = Add<Text>("Coins", canvas);
+		c.name_field = Add<InputField>("NameField", canvas);
+		Btn("ButtonStartServer", canvas, () => c.StartServer());
+		Btn("ButtonShowJoin", canvas, () => c.ShowJoin());
+		Btn("ButtonLoadShop", canvas, () => c.LoadShop());
+		Btn("ButtonShowSettings", canvas, () => c.ShowSettings());
+
+		Transform join = Add<Image>("JoinPanel", canvas).transform;
+		c.join_panel = join.gameObject;
+		c.searching_text = Add<Text>("Searching", join);
+		for (int i = 0; i < 6; i++)
+		{
+			int n = i;
+			c.join_buttons.Add(Off(Btn("ButtonJoin " + (i + 1), join, () => c.Join(n)).gameObject));
+		}
+		Btn("ButtonClosePanel", join, () => c.ClosePanel());
+		Off(join.gameObject);
+
+		Transform set = Add<Image>("SettingsPanel", canvas).transform;
+		c.settings_panel = set.gameObject;
+		Btn("GraficAndSoundButton", set, () => c.ShowSettingsGraficAndSound());
+		Btn("GameplayButton", set, () => c.ShowSettingsGameplay());
+		Btn("StatisticsButton", set, () => c.ShowSettingsStatistics());
+		Btn("ButtonCloseSettings", set, () => c.CloseSettings());
+		Transform page = Off(Go("GraficAndSound", set)).transform;
+		c.sound_toggle = Add<Toggle>("SoundToggle", page);
+		c.sound_slider = Add<Slider>("SoundSlider", page);
+		c.music_toggle = Add<Toggle>("MusicToggle", page);
+		c.music_slider = Add<Slider>("MusicSlider", page);
+		c.explosion_toggle = Add<Toggle>("ExplosionToggle", page);
+		page = Off(Go("Gameplay", set)).transform;
+		c.isTwoJoysticks_toggle = Add<Toggle>("TwoJoysticksToggle", page);
+		c.isOneJoysticks_toggle = Add<Toggle>("OneJoystickToggle", page);
+		c.friendly_fire_toggle = Add<Toggle>("FriendlyFireToggle", page);
+		page = Off(Go("Statistics", set)).transform;
+		foreach (string name in new[] { "TotalKills", "TotalDeaths", "TotalTouchdowns", "TotalMeters" })
+		{
+			Add<Text>(name, page);
+		}
+		Off(set.gameObject);
+		Wake(g);
+	}
+
+	static AudioClip Clip(string name)
+	{
+		return new AudioClip(name);
+	}
+
+	static void Game()
+	{
+		Wake();
+	}
+
+	static void Shop()
+	{
+		ShopControll s = Add<ShopControll>("ShopControll");
+		Transform canvas = Go("Canvas").transform;
+		Transform p = Go("Panel", canvas).transform;
+		UIOffset offset = p.gameObject.AddComponent<UIOffset>();
+		s.coins_text = Add<Text>("Coins", p);
+		s.skins = new Transform[2];
+		for (int i = 0; i < s.skins.Length; i++)
+		{
+			s.skins[i] = Item("Skin" + i, p, s);
+		}
+		s.weapons = new Transform[3];
+		for (int i = 0; i < s.weapons.Length; i++)
+		{
+			s.weapons[i] = Item("Weapon" + i, p, s);
+		}
+		s.damage_text = Upgrade("UpgradeDamage", p, () => s.UpgradeDamage(), out s.damage_image);
+		s.precision_text = Upgrade("UpgradePrecision", p, () => s.UpgradePrecision(), out s.precision_image);
+		s.clip_size_text = Upgrade("UpgradeClipSize", p, () => s.UpgradeClipSize(), out s.clip_size_image);
+		s.reload_time_text = Upgrade("UpgradeReloadTime", p, () => s.UpgradeReloadTime(), out s.reload_time_image);
+		s.damage_character_image = Add<Image>("DamageCharacter", p);
+		s.speed_character_image = Add<Image>("SpeedCharacter", p);
+		s.health_character_image = Add<Image>("HealthCharacter", p);
+		foreach (int coins in new[] { 50, 100, 500 })
+		{
+			Btn("GetCoins " + coins, p, () => s.GetCoins(coins));
+		}
+		s.full_version_text = Btn("GetFullVersion", p, () => s.GetFullVersion()).GetComponentInChildren<Text>();
+		Btn("ShowAdvertisment", p, () => s.ShowAdvertisment());
+		// The pages sit beside the main page: skins and weapons to the right, coins to the left,
+		// the upgrades below the weapons.
+		Btn("ButtonSkins", p, () => { s.SetState(1); offset.SetTarget(-1280f); });
+		Btn("ButtonWeapons", p, () => { s.SetState(1); offset.SetTarget(-2560f); });
+		Btn("ButtonCoins", p, () => { s.SetState(1); offset.SetTarget(1280f); });
+		Btn("ButtonUpgrades", p, () => { s.SetState(2); offset.SetTargetY(720f); });
+		Btn("LoadLevelManager", p, () => s.LoadLevelManager());
+		Transform d = Add<Image>("Dialog", canvas).transform;
+		s.dialog = d.gameObject;
+		Add<Text>("Question", d).text = "Buy this?";
+		Add<Image>("Image", d);
+		Btn("Yes", d, () => s.Yes());
+		Btn("No", d, () => s.No());
+		Off(d.gameObject);
+		Wake();
+	}
+
+	static Transform Item(string name, Transform parent, ShopControll s)
+	{
+		Transform t = Btn(name, parent, () => s.PurchaseWithID(name.ToLower())).transform;
+		Add<Image>("ImageCurrent", t);
+		return t;
+	}
+
+	static Text Upgrade(string name, Transform parent, UnityAction call, out Image bar)
+	{
+		Button b = Btn(name, parent, call);
+		bar = Add<Image>("Bar", b.transform);
+		return b.GetComponentInChildren<Text>();
+	}
+
+	static void Creator()
+	{
+		Application.isPlaying = false;
+		Cam(new Vector3(0f, 30f, 0f), new Vector3(90f, 0f, 0f));
+		GameObject w = Go("WorldCreator");
+		GameObject ground = Go("Ground", w.transform);
+		ground.AddComponent<BoxCollider>();
+		ground.transform.localScale = new Vector3(31f, 1f, 17f);
+		w.AddComponent<WorldCreator>().cubes = new[] { Resources.Load("Cube0") as GameObject, Resources.Load("Cube1") as GameObject, Resources.Load("Cube2") as GameObject };
+		WorldSettings ws = Add<WorldSettings>("WorldSettings");
+		ws.edit_mode = true;
+		ws.spawn_points = new[] { new Vector3(-12f, 1f, 0f), new Vector3(12f, 1f, 0f) };
+		ws.spawn_points2 = new[] { new Vector3(0f, 1f, -5f) };
+		ws.health_points = new[] { new Vector3(0f, 1f, 5f) };
+		GameObject ce = Go("ComponentEditor");
+		ce.AddComponent<NetworkView>();
+		Go("Body", ce.transform).AddComponent<Rigidbody>();
+		ce.AddComponent<ComponentEditor>();
+		Wake();
+	}
+}
