@@ -11,6 +11,7 @@ using UnityEngine.UI;
 public static class Program
 {
 	static string chat = string.Empty;
+	static List<Touch> touches = new List<Touch>();
 
 	public static void Main(string[] args)
 	{
@@ -44,6 +45,10 @@ public static class Program
 				{
 					Host.Frame();
 					Chat();
+					// A touch is reported as begun, moved or ended in one frame only.
+					touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+					touches = touches.ConvertAll(t => new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary });
+					Input.touches = touches.ToArray();
 				}
 				break;
 			case "click":
@@ -73,10 +78,20 @@ public static class Program
 				break;
 			case "mouse":
 				Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
-				Input.SetMouseButton(0, w[3] == "down");
+				if (w[3] == "down")
+				{
+					Input.PressMouse(0);
+				}
+				else
+				{
+					Input.ReleaseMouse(0);
+				}
 				break;
 			case "touch":
-				Input.SetTouch(int.Parse(w[1]), new Vector2(Number(w[2]), Number(w[3])), (TouchPhase)Enum.Parse(typeof(TouchPhase), w[4], true));
+				Touch touch = new Touch { fingerId = int.Parse(w[1]), position = new Vector2(Number(w[2]), Number(w[3])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), w[4], true) };
+				touches.RemoveAll(t => t.fingerId == touch.fingerId);
+				touches.Add(touch);
+				Input.touches = touches.ToArray();
 				break;
 			case "key":
 				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w[2] == "down");

@@ -54,6 +54,13 @@ public static class Scenes
 		return go;
 	}
 
+	// A root that stays inactive when the scene wakes.
+	static GameObject Asleep(GameObject go)
+	{
+		roots.Remove(go);
+		return go;
+	}
+
 	static Button Btn(string name, Transform parent, UnityAction call)
 	{
 		Button b = Add<Button>(name, parent);
@@ -139,8 +146,8 @@ public static class Scenes
 		g.AddComponent<StoryData>();
 		GameControll c = g.AddComponent<GameControll>();
 		c.receiver = receiver;
-		c.grass_big = new Material("grass_big");
-		c.floor_big = new Material("floor_big");
+		c.grass_big = new Material { name = "grass_big" };
+		c.floor_big = new Material { name = "floor_big" };
 
 		Transform canvas = Go("Canvas").transform;
 		c.black_panel = Add<RawImage>("BlackPanel", canvas).gameObject;
@@ -216,11 +223,35 @@ public static class Scenes
 
 	static AudioClip Clip(string name)
 	{
-		return new AudioClip(name);
+		return new AudioClip { name = name };
 	}
 
 	static void Game()
 	{
+		GameObject g = Go("GameHandler");
+		g.AddComponent<NetworkView>();
+		g.AddComponent<GameHandlerAll>().broadcast_ip = "127.0.0.1";
+		g.AddComponent<PlayerControll>();
+		Transform canvas = Go("Canvas").transform;
+		canvas.gameObject.AddComponent<MiniMap>().map_points = new Vector4(-16f, -9f, 16f, 9f);
+		foreach (string name in new[] { "Kills", "Deaths", "KD", "FPS", "Sendrate", "Reloading" })
+		{
+			Add<Text>(name, canvas);
+		}
+		Add<Image>("Fill", Add<Button>("ClipSize", canvas).transform);
+		Add<GUITexture>("ButtonRun").gameObject.AddComponent<ButtonControll>();
+		Add<GUITexture>("ButtonShot").gameObject.AddComponent<ButtonControll>().right = true;
+		// Seen from above, with screen up along +x, as PlayerControll reads the mouse.
+		CameraFollow follow = Cam(new Vector3(0f, 15f, 0f), new Vector3(90f, 90f, 0f)).AddComponent<CameraFollow>();
+		Transform prefabs = Asleep(Go("Prefabs")).transform;
+		follow.live_prefab = Go("Live", prefabs);
+		Add<GUITexture>("Health", follow.live_prefab.transform);
+		Add<GUITexture>("Damage", follow.live_prefab.transform);
+		follow.name_prefab = Add<GUIText>("Name", prefabs).gameObject;
+		GameObject client = Asleep(Go("Client"));
+		client.AddComponent<NetworkView>();
+		client.AddComponent<Client>();
+		Add<ClientWaker>("ClientWaker").client = client;
 		Wake();
 	}
 
@@ -293,7 +324,15 @@ public static class Scenes
 		GameObject ground = Go("Ground", w.transform);
 		ground.AddComponent<BoxCollider>();
 		ground.transform.localScale = new Vector3(31f, 1f, 17f);
-		w.AddComponent<WorldCreator>().cubes = new[] { Resources.Load("Cube0") as GameObject, Resources.Load("Cube1") as GameObject, Resources.Load("Cube2") as GameObject };
+		// The cube prefabs: children of an inactive holder, so only their copies take part.
+		Transform cubes = Off(Go("Cubes", w.transform)).transform;
+		GameObject[] prefabs = new GameObject[3];
+		for (int i = 0; i < prefabs.Length; i++)
+		{
+			prefabs[i] = Go("Cube" + i, cubes);
+			prefabs[i].AddComponent<BoxCollider>();
+		}
+		w.AddComponent<WorldCreator>().cubes = prefabs;
 		WorldSettings ws = Add<WorldSettings>("WorldSettings");
 		ws.edit_mode = true;
 		ws.spawn_points = new[] { new Vector3(-12f, 1f, 0f), new Vector3(12f, 1f, 0f) };
