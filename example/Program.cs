@@ -103,6 +103,9 @@ public static class Program
 					Show(go.transform);
 				}
 				break;
+			case "load":
+				Application.LoadLevel(rest);
+				break;
 			case "scene":
 				Console.WriteLine("scene: " + Application.loadedLevelName);
 				break;
@@ -134,9 +137,12 @@ public static class Program
 			return;
 		}
 		Text text = t.GetComponent<Text>();
-		if (text && text.text != string.Empty)
+		Toggle toggle = t.GetComponent<Toggle>();
+		Slider slider = t.GetComponent<Slider>();
+		string shown = text ? text.text.Replace("\n", " | ") : toggle ? (toggle.isOn ? "on" : "off") : slider ? slider.value.ToString(CultureInfo.InvariantCulture) : string.Empty;
+		if (shown != string.Empty)
 		{
-			Console.WriteLine((t.name == "Text" ? t.parent.name : t.name) + ": " + text.text.Replace("\n", " | "));
+			Console.WriteLine((t.name == "Text" ? t.parent.name : t.name) + ": " + shown);
 		}
 		for (int i = 0; i < t.childCount; i++)
 		{
