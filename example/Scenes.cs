@@ -166,6 +166,7 @@ public static class Scenes
 			Btn("ButtonWorld " + (i + 1), free, () => c.SetWorld(n));
 		}
 		c.coop_toggle = Add<Toggle>("CoopToggle", free);
+		c.coop_toggle.isOn = true;
 		c.versus_toggle = Add<Toggle>("VersusToggle", free);
 		Transform story = Go("StoryPlay", canvas).transform;
 		c.gameObject_story_play = story.gameObject;
