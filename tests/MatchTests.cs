@@ -1,0 +1,269 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MatchTests
+{
+	// Hosts a match from the menu, as the game does: a name, StartServer, then the "Gameroom".
+	// Waves come at the given times; the editor's mouse aims and fires.
+	static GameHandlerAll Hosted(bool free, bool story, params float[] waves)
+	{
+		Host.Reset();
+		Scenes.Register();
+		Application.isEditor = true;
+		Application.platform = RuntimePlatform.LinuxEditor;
+		GameControll.isFreePlay = free;
+		GameControll.isStoryPlay = story;
+		GameControll.level = 0;
+		GameControll.isFriendlyFire = false;
+		GameControll.loaded_terrains = false;
+		TerrainLoader.worlds_loaded.Clear();
+		Application.LoadLevel("LevelManager");
+		Host.Run(10);
+		GameControll.gameControll.name_field.text = "Bob";
+		GameControll.gameControll.StartServer();
+		GameControll.spawn_times = new List<float>(waves);
+		Host.Run(40);
+		Assert.Equal("127.0.0.1", GameHandlerAll.instance.broadcast_ip);
+		return GameHandlerAll.instance;
+	}
+
+	static Transform Me()
+	{
+		return PlayerControll.me_gameObject.transform.GetChild(0);
+	}
+
+	static BotControll Bot(int i)
+	{
+		return MiniMap.bots[i].GetComponent<BotControll>();
+	}
+
+	// Mouse above the screen's centre aims along +x.
+	static void Fire(int shots)
+	{
+		Input.mousePosition = new Vector3(640f, 720f, 0f);
+		for (int i = 0; i < shots; i++)
+		{
+			Input.PressMouse(0);
+			Host.Frame();
+			Input.ReleaseMouse(0);
+			Host.Run(20);
+		}
+	}
+
+	static void Die(GameObject body)
+	{
+		GameHandlerAll.instance.Damage(body.transform.position, body, "bot", 1000, true, false);
+	}
+
+	[Fact]
+	public void HostedCoopMatchKillsABotAndSavesTheResult()
+	{
+		GameHandlerAll game = Hosted(true, false, 0.2f, 1000f);
+		Assert.Equal("Server", game.name);
+		Assert.True(GameHandlerAll.game_started);
+		Assert.Equal(1, GameControll.wave_round);
+		BotControll bot = Bot(0);
+		bot.transform.position = Me().position + new Vector3(3f, 0f, 0f);
+		Fire(8);
+		Assert.False(bot);
+		Assert.Equal(1, GameControll.my_kills);
+		Assert.Equal("Kills: 1", GameObject.Find("Kills").GetComponent<Text>().text);
+
+		Die(Me().gameObject);
+		Host.Run(240);
+		Assert.Equal("LevelManager", Application.loadedLevelName);
+		Assert.Equal(1, MyPlayerPrefs.GetInt("Highscore: 0"));
+		Assert.Equal("Total Kills: 1", GameControll.gameControll.settings_panel.transform.FindChild("Statistics").FindChild("TotalKills").GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void BotFindsAndShootsThePlayer()
+	{
+		GameHandlerAll game = Hosted(true, false, 0.2f, 1000f);
+		BotControll bot = Bot(0);
+		bot.transform.position = Me().position + new Vector3(6f, 0f, 0f);
+		Host.Run(300);
+		Assert.Equal(Me(), bot.target);
+		Assert.True(game.me_live < 100f);
+		Assert.Equal(game.me_live, PlayerControll.me_live);
+	}
+
+	[Fact]
+	public void FlagCarriedIntoSide2ScoresForTeam1()
+	{
+		Hosted(false, false);
+		GameObject flag = GameObject.FindGameObjectsWithTag("Flag")[0];
+		Me().position = flag.transform.position;
+		Host.Run(2);
+		Assert.Equal(Me().gameObject, FlagControll.fixedTo);
+		Me().position = GameObject.Find("Side 2").transform.position;
+		Host.Run(3);
+		Assert.Equal(1, GameControll.my_touchdowns);
+		Assert.Null(FlagControll.fixedTo);
+		Assert.Equal(new Vector3(0f, 1f, 0f), flag.transform.position);
+	}
+
+	[Fact]
+	public void ShotPushesABox()
+	{
+		Hosted(true, false, 1000f);
+		GameObject box = new GameObject("Box");
+		box.tag = "Box";
+		box.AddComponent<BoxCollider>();
+		Rigidbody body = box.AddComponent<Rigidbody>();
+		box.transform.position = Me().position + new Vector3(3f, 0f, 0f);
+		Fire(1);
+		Assert.True(body.velocity.x > 0f);
+		Assert.True(GameObject.Find("Explosion"));
+	}
+
+	static BitStream Write(GameObject from)
+	{
+		BitStream written = new BitStream();
+		Host.Send(from, "OnSerializeNetworkView", written, new NetworkMessageInfo());
+		return written;
+	}
+
+	static void Read(GameObject to, BitStream written)
+	{
+		Host.Send(to, "OnSerializeNetworkView", new BitStream(written), new NetworkMessageInfo());
+	}
+
+	[Fact]
+	public void EachCopyReadsBackWhatAnotherWrote()
+	{
+		Hosted(true, false, 0.2f, 1000f);
+		GameObject copy = Object.Instantiate(PlayerControll.me_gameObject);
+		Host.Run(1);
+		Me().position = new Vector3(-5f, 1f, 2f);
+		Me().GetComponent<Rigidbody>().velocity = new Vector3(1f, 0f, 0f);
+		PlayerControll.me_live = 40f;
+		Read(copy, Write(PlayerControll.me_gameObject));
+		Assert.Equal(new Vector3(-5f, 1f, 2f), copy.transform.GetChild(0).position);
+		Assert.Equal(new Vector3(1f, 0f, 0f), copy.transform.GetChild(0).GetComponent<Rigidbody>().velocity);
+		Assert.Equal(40f, copy.GetComponent<PlayerSynchronization>().live);
+
+		BotControll bot = Bot(0);
+		BotControll bot2 = Object.Instantiate(bot);
+		bot.live = 25f;
+		bot.transform.position += new Vector3(5f, 0f, 0f);
+		Read(bot2.gameObject, Write(bot.gameObject));
+		Assert.Equal(bot.transform.position, bot2.transform.position);
+		Assert.Equal(25f, bot2.live);
+
+		GameObject flag = Object.Instantiate(Resources.Load("Flag")) as GameObject;
+		GameObject flag2 = Object.Instantiate(flag);
+		FlagControll.fixedTo = Me().gameObject;
+		BitStream written = Write(flag);
+		FlagControll.fixedTo = null;
+		Read(flag2, written);
+		Assert.Equal(Me().gameObject, FlagControll.fixedTo);
+		Assert.Equal(Me().position, flag2.transform.position);
+
+		TransformSynchronization t = new GameObject("A").AddComponent<TransformSynchronization>();
+		TransformSynchronization t2 = new GameObject("B").AddComponent<TransformSynchronization>();
+		t.position_x = t.position_z = true;
+		t.transform.position = new Vector3(3f, 4f, 5f);
+		Read(t2.gameObject, Write(t.gameObject));
+		Assert.Equal(new Vector3(3f, 0f, 5f), t2.transform.position);
+	}
+
+	[Fact]
+	public void TeamMatesHurtEachOtherOnlyWithFriendlyFire()
+	{
+		GameHandlerAll game = Hosted(true, false, 0.2f, 1000f);
+		BotControll bot = Bot(0);
+		game.Damage(bot.transform.position, bot.gameObject, "bot", 10, true, false);
+		Assert.Equal(40f, bot.live);
+		game.Damage(Me().position, Me().gameObject, GameControll.ipAddress, 10, false, true);
+		Assert.Equal(100f, game.me_live);
+		GameControll.isFriendlyFire = true;
+		game.Damage(bot.transform.position, bot.gameObject, "bot", 10, true, false);
+		Assert.Equal(30f, bot.live);
+	}
+
+	[Fact]
+	public void DeadCarrierDropsTheBlockedFlagAndRespawns()
+	{
+		GameHandlerAll game = Hosted(false, false);
+		GameObject flag = GameObject.FindGameObjectsWithTag("Flag")[0];
+		Me().position = flag.transform.position;
+		Host.Run(2);
+		Die(Me().gameObject);
+		Assert.Null(FlagControll.fixedTo);
+		Assert.Equal(Me().gameObject, FlagControll.block_object);
+		Assert.False(Me().gameObject.activeSelf);
+		Assert.Equal(1, GameControll.my_deaths);
+		Host.Run(200);
+		Assert.True(Me().gameObject.activeSelf);
+		Assert.Equal(100f, game.me_live);
+	}
+
+	[Fact]
+	public void WavesStartAtTheirSpawnTimesAndTheLastGapRepeats()
+	{
+		Hosted(true, false, 1f, 2f);
+		Assert.Equal(0, GameControll.wave_round);
+		Host.Run(60);
+		Assert.Equal(1, GameControll.wave_round);
+		Assert.Equal(2, MiniMap.bots.Count);
+		Host.Run(60);
+		Assert.Equal(2, GameControll.wave_round);
+		Host.Run(60);
+		Assert.Equal(3, GameControll.wave_round);
+	}
+
+	[Fact]
+	public void ResultsAreSavedOnlyWhenBetter()
+	{
+		foreach (int stored in new[] { 5, 0 })
+		{
+			Hosted(true, false, 0.2f, 1000f);
+			MyPlayerPrefs.SetInt("Highscore: 0", stored);
+			Die(Me().gameObject);
+			Assert.Equal(stored == 5 ? 5 : 1, MyPlayerPrefs.GetInt("Highscore: 0"));
+		}
+	}
+
+	[Fact]
+	public void WinningTheHighestCaptureLevelUnlocksTheNext()
+	{
+		GameHandlerAll game = Hosted(false, false);
+		game.Side2();
+		game.Side2();
+		game.Side2();
+		Assert.Equal(1, MyPlayerPrefs.GetInt("CaptureLevel"));
+		Assert.True(MyPlayerPrefs.GetInt("CaptureLevel0") > 230);
+		Host.Run(240);
+		Assert.Equal("LevelManager", Application.loadedLevelName);
+		Assert.Equal(1, MyPlayerPrefs.GetInt("CaptureLevelCurrent"));
+	}
+
+	[Fact]
+	public void AnnouncementListsAJoinButton()
+	{
+		Hosted(false, false);
+		Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
+		Host.Run(40);
+		string text = receiver.getReceived();
+		Application.LoadLevel("LevelManager");
+		GameControll menu = GameControll.gameControll;
+		menu.join_panel.SetActive(true);
+		GameControll.ipAddress = "10.0.0.2";
+		menu.SetNewConnection(text);
+		Assert.Equal("Join Bob", menu.join_buttons[0].GetComponentInChildren<Text>().text);
+		Assert.Equal("127.0.0.1", menu.ip_connect[0]);
+		Assert.Equal(3, menu.world_connect[0]);
+	}
+
+	[Fact]
+	public void FighterSpeedIsTheSameInASecondMatch()
+	{
+		Hosted(true, false, 1000f);
+		float speed = PlayerControll.speed;
+		Hosted(true, false, 1000f);
+		Assert.Equal(speed, PlayerControll.speed);
+	}
+}
