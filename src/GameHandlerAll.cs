@@ -81,7 +81,8 @@ public class GameHandlerAll : MonoBehaviour {
 		{
 			GameObject flag = Network.Instantiate(Resources.Load("Flag"), new Vector3(0f, 1f, 0f), Quaternion.identity, 0) as GameObject;
 			FlagControll.gameObject_flag = flag;
-			// The goals lie twice as far out as the spawn points: Side 1 on team 1's side (-x).
+			// The goals lie twice as far out as the spawn points, where carrying bots head, deep enough
+			// for a bot that stops short: Side 1 on team 1's side (-x).
 			CreateSide("Side 1", GetSpawnPoint(new Vector3[]{}, false, true, null).x * 2f);
 			CreateSide("Side 2", GetSpawnPoint(new Vector3[]{}, false, false, null).x * 2f);
 
@@ -129,7 +130,7 @@ public class GameHandlerAll : MonoBehaviour {
 	void CreateSide (string name_, float x) {
 		GameObject side = new GameObject(name_);
 		side.transform.position = new Vector3(x, 1f, 0f);
-		side.transform.localScale = new Vector3(1f, 4f, 40f);
+		side.transform.localScale = new Vector3(6f, 4f, 40f);
 		side.AddComponent<BoxCollider>().isTrigger = true;
 	}
 
@@ -181,7 +182,6 @@ public class GameHandlerAll : MonoBehaviour {
 			{
 				time_game_old = next;
 				GameControll.wave_round++;
-				DebugChat.addLine("Wave " + GameControll.wave_round);
 				List<Vector3> taken = new List<Vector3>();
 				for (int i = 0; i < GameControll.wave_size; i++)
 				{
