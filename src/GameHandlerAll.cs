@@ -116,7 +116,7 @@ public class GameHandlerAll : MonoBehaviour {
 		data.spawn_point.Add(spawn);
 		data.isTeam1.Add(true);
 		data.weapon.Add(GameControll.weapon);
-		// Each health level of the skin takes a twentieth off the damage taken.
+		// Damage taken is divided by 1 + the skin's health level / 20: by 1.15 at level 3.
 		data.resistance.Add(1f + PlayerControll.health_character / 20f);
 		me_live = 100f;
 		last_position = spawn;
