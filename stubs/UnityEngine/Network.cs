@@ -89,6 +89,7 @@ namespace UnityEngine
         }
     }
 
+    // A view in the scene without an id gets a new one when it first wakes.
     public class NetworkView : Behaviour
     {
         public NetworkViewID viewID;

@@ -306,7 +306,12 @@ namespace UnityEngine
         internal void Wake()
         {
             if (dead) return;
-            if (!awoken) { awoken = true; Host.Call(this, "Awake"); }
+            if (!awoken)
+            {
+                awoken = true;
+                if (this is NetworkView v && v.viewID == default(NetworkViewID)) v.viewID = Network.AllocateViewID();
+                Host.Call(this, "Awake");
+            }
             if (en && !dead && go.activeInHierarchy) Host.Call(this, "OnEnable");
         }
     }
