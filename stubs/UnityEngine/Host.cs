@@ -208,7 +208,7 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)unscaled; } }
     }
 
-    public enum RuntimePlatform { WindowsEditor, OSXEditor, LinuxEditor, Android }
+    public enum RuntimePlatform { WindowsEditor, LinuxEditor, Android }
 
     public static class Application
     {
