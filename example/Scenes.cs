@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Loader;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -17,6 +20,7 @@ public static class Scenes
 
 	public static void Register()
 	{
+		Fresh();
 		Host.Scenes[First] = Intro;
 		Host.Scenes["LevelManager"] = Menu;
 		Host.Scenes["Gameroom"] = Game;
@@ -26,6 +30,41 @@ public static class Scenes
 		}
 		Host.Scenes["Shop"] = Shop;
 		Host.Scenes["World Creator"] = Creator;
+	}
+
+	// The game's statics start over, as in a new process, so each test plays a fresh game: their
+	// first values come from a fresh load of the game's assembly. The store's and ads' are unset.
+	static void Fresh()
+	{
+		Assembly game = typeof(GameControll).Assembly;
+		AssemblyLoadContext context = new AssemblyLoadContext("fresh", true);
+		Assembly copy = context.LoadFromAssemblyPath(game.Location);
+		foreach (Type t in game.GetTypes())
+		{
+			foreach (FieldInfo f in Statics(t))
+			{
+				object first = copy.GetType(t.FullName).GetField(f.Name, Static).GetValue(null);
+				f.SetValue(null, f.FieldType.IsInstanceOfType(first) ? first : null);
+			}
+		}
+		context.Unload();
+		foreach (Type t in typeof(Ads).Assembly.GetTypes())
+		{
+			if (t.Namespace == null || !t.Namespace.StartsWith("UnityEngine"))
+			{
+				foreach (FieldInfo f in Statics(t))
+				{
+					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				}
+			}
+		}
+	}
+
+	const BindingFlags Static = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	static IEnumerable<FieldInfo> Statics(Type t)
+	{
+		return t.IsGenericTypeDefinition ? new FieldInfo[0] : Array.FindAll(t.GetFields(Static), f => !f.IsLiteral && !f.IsInitOnly);
 	}
 
 	static GameObject Go(string name, Transform parent = null)
@@ -84,7 +123,7 @@ public static class Scenes
 
 	static GameObject Prefab(string name, Transform parent = null)
 	{
-		GameObject go = Object.Instantiate(Resources.Load(name)) as GameObject;
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
 		go.name = name;
 		if (parent)
 		{
