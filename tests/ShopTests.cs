@@ -1,4 +1,3 @@
-using System.Reflection;
 using Soomla.Store;
 using Soomla.Store.Mine;
 using UnityEngine;
@@ -11,8 +10,6 @@ public class ShopTests
     static ShopControll Shop(int coins)
     {
         Scenes.Register();
-        typeof(DebugChat).GetField("spawned", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-        DebugChat.deleteAll();
         GameObject chat = new GameObject("DebugChat");
         new GameObject("Background").transform.SetParent(chat.transform, false);
         chat.AddComponent<DebugChat>();
