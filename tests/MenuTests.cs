@@ -234,12 +234,13 @@ public class MenuTests
 	{
 		Host.Reset();
 		Fresh();
-		GameControll c = Menu();
+		// Worlds load one a frame from the menu's first frame on, so world 5 is not there yet.
+		Application.LoadLevel("LevelManager");
+		GameControll c = GameControll.gameControll;
 		c.join_panel.SetActive(true);
 		c.SetNewConnection("03Bob225A127.0.0.2");
 		c.SetNewConnection("03Eve224A127.0.0.3");
 		c.SetNewConnection("53Max225A127.0.0.4");
-		TerrainLoader.worlds_loaded.Remove(5);
 		c.Join(0);
 		Assert.False(GameControll.loading_server_client);
 		c.name_field.text = "Ann";
