@@ -1,5 +1,4 @@
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -8,20 +7,6 @@ using Xunit;
 
 public class MenuTests
 {
-	// The game's own statics outlive Host.Reset; a fresh app run starts with these values.
-	internal static void Fresh()
-	{
-		Scenes.Register();
-		foreach (System.Type t in new[] { typeof(MusicControll), typeof(DebugChat) })
-		{
-			t.GetField("spawned", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
-		GameControll.loaded_terrains = false;
-		TerrainLoader.worlds_loaded.Clear();
-		GameControll.isFreePlay = GameControll.isStoryPlay = GameControll.isVersus = false;
-		GameControll.level = GameControll.world = 0;
-	}
-
 	static GameControll Menu()
 	{
 		Application.LoadLevel("LevelManager");
@@ -54,7 +39,7 @@ public class MenuTests
 	public void IntroLoadsTheMenuBehindThePlayingLoadingScreen()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		Application.LoadLevel(Scenes.First);
 		Host.Run(3);
 		Transform screen = GameObject.Find("LevelLoader").transform.GetChild(0);
@@ -71,7 +56,7 @@ public class MenuTests
 	public void MenuShowsTotalsWithTheLastGameAndCoins()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		MyPlayerPrefs.SetInt("Total Kills", 5);
 		MyPlayerPrefs.SetInt("Coins", 40);
 		GameControll.my_kills = 2;
@@ -86,7 +71,7 @@ public class MenuTests
 	public void TotalsAreAddedOnce()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll.my_deaths = 3;
 		Menu();
 		GameControll c = Menu();
@@ -98,7 +83,7 @@ public class MenuTests
 	public void SettingsAreSavedAndMusicAndSoundFollow()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		Click("ButtonShowSettings");
 		Click("GraficAndSoundButton");
@@ -122,7 +107,7 @@ public class MenuTests
 	public void SettingsAreRestoredByTheNextMenu()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		c.sound_slider.value = 0.25f;
 		c.explosion_toggle.isOn = false;
@@ -142,7 +127,7 @@ public class MenuTests
 	public void ChoosingALevelHighlightsItAndFadesToItsWorld()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		Click("ButtonFreePlay");
 		Host.Run(20);
@@ -168,7 +153,7 @@ public class MenuTests
 	public void AnnouncedHostIsListedAndJoined()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		GameControll.ipAddress = "192.168.1.20";
 		c.name_field.text = "Ann";
@@ -191,7 +176,7 @@ public class MenuTests
 	public void AnnouncementsListEachOtherHostOnceInSixSlots()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		c.join_panel.SetActive(true);
 		c.SetNewConnection("x3Bob225A127.0.0.2");
@@ -216,7 +201,7 @@ public class MenuTests
 	public void HostSilentFor125SecondsIsDropped()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		c.join_panel.SetActive(true);
 		c.SetNewConnection("03Bob225A127.0.0.2");
@@ -233,7 +218,7 @@ public class MenuTests
 	public void JoinIsRefusedWithoutNameForAnotherVersionAndForAWorldNotLoaded()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		// Worlds load one a frame from the menu's first frame on, so world 5 is not there yet.
 		Application.LoadLevel("LevelManager");
 		GameControll c = GameControll.gameControll;
@@ -255,7 +240,7 @@ public class MenuTests
 	public void CaptureListShowsTimesLeft()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		MyPlayerPrefs.SetInt("CaptureLevel", 3);
 		MyPlayerPrefs.SetInt("CaptureLevel0", 75);
 		MyPlayerPrefs.SetInt("CaptureLevel1", 180);
@@ -272,7 +257,7 @@ public class MenuTests
 	public void CloseSettingsGoesBackAPageBeforeClosing()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		c.ShowSettings();
 		c.ShowSettingsStatistics();

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,9 +8,7 @@ public class WorldTests
 	public void ChatShowsAtMostEightLinesForThreeSeconds()
 	{
 		Host.Reset();
-		MenuTests.Fresh();
-		DebugChat.blocked = false;
-		DebugChat.deleteAll();
+		Scenes.Register();
 		GameObject chat = new GameObject("DebugChat");
 		new GameObject("Background").transform.SetParent(chat.transform, false);
 		chat.AddComponent<DebugChat>();
@@ -31,7 +28,7 @@ public class WorldTests
 	public void WorldCreatorBuildsWallsAndPlacesAndRemovesBlocks()
 	{
 		Host.Reset();
-		MenuTests.Fresh();
+		Scenes.Register();
 		Application.LoadLevel("World Creator");
 		Host.Frame();
 		Assert.NotNull(GameObject.Find("cube: x: -15 y: 1 z: -8"));
@@ -62,7 +59,7 @@ public class WorldTests
 	public void TerrainLoaderLoadsEveryWorldOneAFrame()
 	{
 		Host.Reset();
-		MenuTests.Fresh();
+		Scenes.Register();
 		GameObject loader = Object.Instantiate(Resources.Load("TerrainLoader")) as GameObject;
 		loader.GetComponent<TerrainLoader>().LoadWorlds_();
 		Assert.Equal(new[] { 0 }, TerrainLoader.worlds_loaded);
@@ -92,11 +89,7 @@ public class WorldTests
 	public void SceneryLoopsTheCameraHoldsTheBoxAndSlidesPanels()
 	{
 		Host.Reset();
-		foreach (string name in new[] { "t_current", "current_point" })
-		{
-			FieldInfo f = typeof(CameraMove).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
-			f.SetValue(null, name == "t_current" ? (object)0f : 0);
-		}
+		Scenes.Register();
 		Time.unscaledDeltaTime = 0.25f;
 		CameraMove cam = new GameObject("Camera").AddComponent<CameraMove>();
 		cam.points = new System.Collections.Generic.List<Vector3> { new Vector3(0f, 5f, 0f), new Vector3(4f, 5f, 0f), new Vector3(4f, 5f, 4f) };
