@@ -15,6 +15,15 @@ public class MenuTests
 		return GameControll.gameControll;
 	}
 
+	// The rules are fed by hand, with the scene's Receiver off.
+	static GameControll JoinPanel()
+	{
+		GameControll c = Menu();
+		c.receiver.gameObject.SetActive(false);
+		c.join_panel.SetActive(true);
+		return c;
+	}
+
 	static void Click(string name)
 	{
 		GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
@@ -160,9 +169,10 @@ public class MenuTests
 		Click("ButtonShowJoin");
 		Send(c.receiver.port, "23Bob225A127.0.0.1");
 		Host.Run(2);
-		Assert.True(c.join_buttons[0].activeSelf);
-		Assert.Equal("Join Bob", c.join_buttons[0].GetComponentInChildren<Text>().text);
-		Click("ButtonJoin 1");
+		int i = System.Array.IndexOf(c.ip_connect, "127.0.0.1");
+		Assert.True(c.join_buttons[i].activeSelf);
+		Assert.Equal("Join Bob", c.join_buttons[i].GetComponentInChildren<Text>().text);
+		Click("ButtonJoin " + (i + 1));
 		Host.Run(60);
 		Assert.Equal("World 2", Application.loadedLevelName);
 		Assert.True(Network.isClient);
@@ -177,8 +187,7 @@ public class MenuTests
 	{
 		Host.Reset();
 		Scenes.Register();
-		GameControll c = Menu();
-		c.join_panel.SetActive(true);
+		GameControll c = JoinPanel();
 		c.SetNewConnection("x3Bob225A127.0.0.2");
 		c.SetNewConnection("09Bob");
 		c.SetNewConnection("03Bob225A" + GameControll.ipAddress);
@@ -202,8 +211,7 @@ public class MenuTests
 	{
 		Host.Reset();
 		Scenes.Register();
-		GameControll c = Menu();
-		c.join_panel.SetActive(true);
+		GameControll c = JoinPanel();
 		c.SetNewConnection("03Bob225A127.0.0.2");
 		Host.Run(30);
 		c.SetNewConnection("03Eve225A127.0.0.3");
@@ -278,6 +286,7 @@ public class MenuTests
 	{
 		Host.Reset();
 		Receiver r = new GameObject("Receiver").AddComponent<Receiver>();
+		r.port = 17491;
 		Host.Frame();
 		Send(r.port, "first");
 		Send(r.port, "second");
