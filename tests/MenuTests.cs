@@ -1,5 +1,4 @@
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -8,26 +7,21 @@ using Xunit;
 
 public class MenuTests
 {
-	// The game's own statics outlive Host.Reset; a fresh app run starts with these values.
-	internal static void Fresh()
-	{
-		Scenes.Register();
-		foreach (System.Type t in new[] { typeof(MusicControll), typeof(DebugChat) })
-		{
-			t.GetField("spawned", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-		}
-		GameControll.loaded_terrains = false;
-		TerrainLoader.worlds_loaded.Clear();
-		GameControll.isFreePlay = GameControll.isStoryPlay = GameControll.isVersus = false;
-		GameControll.level = GameControll.world = 0;
-	}
-
 	static GameControll Menu()
 	{
 		Application.LoadLevel("LevelManager");
 		Host.Run(7);
 		Assert.Empty(Host.Errors);
 		return GameControll.gameControll;
+	}
+
+	// The rules are fed by hand, with the scene's Receiver off.
+	static GameControll JoinPanel()
+	{
+		GameControll c = Menu();
+		c.receiver.gameObject.SetActive(false);
+		c.join_panel.SetActive(true);
+		return c;
 	}
 
 	static void Click(string name)
@@ -54,7 +48,7 @@ public class MenuTests
 	public void IntroLoadsTheMenuBehindThePlayingLoadingScreen()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		Application.LoadLevel(Scenes.First);
 		Host.Run(3);
 		Transform screen = GameObject.Find("LevelLoader").transform.GetChild(0);
@@ -71,7 +65,7 @@ public class MenuTests
 	public void MenuShowsTotalsWithTheLastGameAndCoins()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		MyPlayerPrefs.SetInt("Total Kills", 5);
 		MyPlayerPrefs.SetInt("Coins", 40);
 		GameControll.my_kills = 2;
@@ -86,7 +80,7 @@ public class MenuTests
 	public void TotalsAreAddedOnce()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll.my_deaths = 3;
 		Menu();
 		GameControll c = Menu();
@@ -98,7 +92,7 @@ public class MenuTests
 	public void SettingsAreSavedAndMusicAndSoundFollow()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		Click("ButtonShowSettings");
 		Click("GraficAndSoundButton");
@@ -122,7 +116,7 @@ public class MenuTests
 	public void SettingsAreRestoredByTheNextMenu()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		c.sound_slider.value = 0.25f;
 		c.explosion_toggle.isOn = false;
@@ -142,7 +136,7 @@ public class MenuTests
 	public void ChoosingALevelHighlightsItAndFadesToItsWorld()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		Click("ButtonFreePlay");
 		Host.Run(20);
@@ -168,16 +162,17 @@ public class MenuTests
 	public void AnnouncedHostIsListedAndJoined()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		GameControll.ipAddress = "192.168.1.20";
 		c.name_field.text = "Ann";
 		Click("ButtonShowJoin");
 		Send(c.receiver.port, "23Bob225A127.0.0.1");
 		Host.Run(2);
-		Assert.True(c.join_buttons[0].activeSelf);
-		Assert.Equal("Join Bob", c.join_buttons[0].GetComponentInChildren<Text>().text);
-		Click("ButtonJoin 1");
+		int i = System.Array.IndexOf(c.ip_connect, "127.0.0.1");
+		Assert.True(c.join_buttons[i].activeSelf);
+		Assert.Equal("Join Bob", c.join_buttons[i].GetComponentInChildren<Text>().text);
+		Click("ButtonJoin " + (i + 1));
 		Host.Run(60);
 		Assert.Equal("World 2", Application.loadedLevelName);
 		Assert.True(Network.isClient);
@@ -191,9 +186,8 @@ public class MenuTests
 	public void AnnouncementsListEachOtherHostOnceInSixSlots()
 	{
 		Host.Reset();
-		Fresh();
-		GameControll c = Menu();
-		c.join_panel.SetActive(true);
+		Scenes.Register();
+		GameControll c = JoinPanel();
 		c.SetNewConnection("x3Bob225A127.0.0.2");
 		c.SetNewConnection("09Bob");
 		c.SetNewConnection("03Bob225A" + GameControll.ipAddress);
@@ -216,9 +210,8 @@ public class MenuTests
 	public void HostSilentFor125SecondsIsDropped()
 	{
 		Host.Reset();
-		Fresh();
-		GameControll c = Menu();
-		c.join_panel.SetActive(true);
+		Scenes.Register();
+		GameControll c = JoinPanel();
 		c.SetNewConnection("03Bob225A127.0.0.2");
 		Host.Run(30);
 		c.SetNewConnection("03Eve225A127.0.0.3");
@@ -233,13 +226,14 @@ public class MenuTests
 	public void JoinIsRefusedWithoutNameForAnotherVersionAndForAWorldNotLoaded()
 	{
 		Host.Reset();
-		Fresh();
-		GameControll c = Menu();
+		Scenes.Register();
+		// Worlds load one a frame from the menu's first frame on, so world 5 is not there yet.
+		Application.LoadLevel("LevelManager");
+		GameControll c = GameControll.gameControll;
 		c.join_panel.SetActive(true);
 		c.SetNewConnection("03Bob225A127.0.0.2");
 		c.SetNewConnection("03Eve224A127.0.0.3");
 		c.SetNewConnection("53Max225A127.0.0.4");
-		TerrainLoader.worlds_loaded.Remove(5);
 		c.Join(0);
 		Assert.False(GameControll.loading_server_client);
 		c.name_field.text = "Ann";
@@ -254,7 +248,7 @@ public class MenuTests
 	public void CaptureListShowsTimesLeft()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		MyPlayerPrefs.SetInt("CaptureLevel", 3);
 		MyPlayerPrefs.SetInt("CaptureLevel0", 75);
 		MyPlayerPrefs.SetInt("CaptureLevel1", 180);
@@ -271,7 +265,7 @@ public class MenuTests
 	public void CloseSettingsGoesBackAPageBeforeClosing()
 	{
 		Host.Reset();
-		Fresh();
+		Scenes.Register();
 		GameControll c = Menu();
 		c.ShowSettings();
 		c.ShowSettingsStatistics();
@@ -292,6 +286,7 @@ public class MenuTests
 	{
 		Host.Reset();
 		Receiver r = new GameObject("Receiver").AddComponent<Receiver>();
+		r.port = 17491;
 		Host.Frame();
 		Send(r.port, "first");
 		Send(r.port, "second");
