@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The example host: starts the game in its first scene and runs commands from the arguments or,
@@ -59,6 +60,8 @@ public static class Program
 				}
 				else if (go)
 				{
+					// A clicked button stays selected, as in the engine.
+					EventSystem.current.currentSelectedGameObject = go;
 					go.GetComponent<Button>().onClick.Invoke();
 				}
 				break;

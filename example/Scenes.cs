@@ -121,15 +121,9 @@ public static class Scenes
 		return cam;
 	}
 
-	static GameObject Prefab(string name, Transform parent = null)
+	static GameObject Prefab(string name)
 	{
-		GameObject go = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
-		go.name = name;
-		if (parent)
-		{
-			go.transform.SetParent(parent, false);
-		}
-		return go;
+		return UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
 	}
 
 	// Activates the roots in the order they were made, then the given ones.
