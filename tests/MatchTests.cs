@@ -15,10 +15,6 @@ public class MatchTests
 		Application.platform = RuntimePlatform.LinuxEditor;
 		GameControll.isFreePlay = free;
 		GameControll.isStoryPlay = story;
-		GameControll.level = 0;
-		GameControll.isFriendlyFire = false;
-		GameControll.loaded_terrains = false;
-		TerrainLoader.worlds_loaded.Clear();
 		Application.LoadLevel("LevelManager");
 		Host.Run(10);
 		GameControll.gameControll.name_field.text = "Bob";
@@ -103,6 +99,7 @@ public class MatchTests
 		Assert.Equal(1, GameControll.my_touchdowns);
 		Assert.Null(FlagControll.fixedTo);
 		Assert.Equal(new Vector3(0f, 1f, 0f), flag.transform.position);
+		Assert.Contains("Team 1 1 : 0 Team 2", GameObject.Find("DebugChat").GetComponentInChildren<Text>().text);
 	}
 
 	[Fact]
