@@ -7,17 +7,21 @@ public class MatchTests
 {
 	// Hosts a match from the menu, as the game does: a name, StartServer, then the "Gameroom".
 	// Waves come at the given times; the editor's mouse aims and fires.
-	static GameHandlerAll Hosted(bool free, bool story, params float[] waves)
+	static GameHandlerAll Hosted(bool free, params float[] waves)
 	{
 		Host.Reset();
 		Scenes.Register();
 		Application.isEditor = true;
 		Application.platform = RuntimePlatform.LinuxEditor;
 		GameControll.isFreePlay = free;
-		GameControll.isStoryPlay = story;
 		Application.LoadLevel("LevelManager");
 		Host.Run(10);
 		GameControll.gameControll.name_field.text = "Bob";
+		return StartServer(waves);
+	}
+
+	static GameHandlerAll StartServer(params float[] waves)
+	{
 		GameControll.gameControll.StartServer();
 		GameControll.spawn_times = new List<float>(waves);
 		Host.Run(40);
@@ -56,7 +60,7 @@ public class MatchTests
 	[Fact]
 	public void HostedCoopMatchKillsABotAndSavesTheResult()
 	{
-		GameHandlerAll game = Hosted(true, false, 0.2f, 1000f);
+		GameHandlerAll game = Hosted(true, 0.2f, 1000f);
 		Assert.Equal("Server", game.name);
 		Assert.True(GameHandlerAll.game_started);
 		Assert.Equal(1, GameControll.wave_round);
@@ -77,7 +81,7 @@ public class MatchTests
 	[Fact]
 	public void BotFindsAndShootsThePlayer()
 	{
-		GameHandlerAll game = Hosted(true, false, 0.2f, 1000f);
+		GameHandlerAll game = Hosted(true, 0.2f, 1000f);
 		BotControll bot = Bot(0);
 		bot.transform.position = Me().position + new Vector3(6f, 0f, 0f);
 		Host.Run(300);
@@ -89,7 +93,7 @@ public class MatchTests
 	[Fact]
 	public void FlagCarriedIntoSide2ScoresForTeam1()
 	{
-		Hosted(false, false);
+		Hosted(false);
 		GameObject flag = GameObject.FindGameObjectsWithTag("Flag")[0];
 		Me().position = flag.transform.position;
 		Host.Run(2);
@@ -105,7 +109,7 @@ public class MatchTests
 	[Fact]
 	public void ShotPushesABox()
 	{
-		Hosted(true, false, 1000f);
+		Hosted(true, 1000f);
 		GameObject box = new GameObject("Box");
 		box.tag = "Box";
 		box.AddComponent<BoxCollider>();
@@ -131,7 +135,7 @@ public class MatchTests
 	[Fact]
 	public void EachCopyReadsBackWhatAnotherWrote()
 	{
-		Hosted(true, false, 0.2f, 1000f);
+		Hosted(true, 0.2f, 1000f);
 		GameObject copy = Object.Instantiate(PlayerControll.me_gameObject);
 		Host.Run(1);
 		Me().position = new Vector3(-5f, 1f, 2f);
@@ -170,7 +174,7 @@ public class MatchTests
 	[Fact]
 	public void TeamMatesHurtEachOtherOnlyWithFriendlyFire()
 	{
-		GameHandlerAll game = Hosted(true, false, 0.2f, 1000f);
+		GameHandlerAll game = Hosted(true, 0.2f, 1000f);
 		BotControll bot = Bot(0);
 		game.Damage(bot.transform.position, bot.gameObject, "bot", 10, true, false);
 		Assert.Equal(40f, bot.live);
@@ -184,7 +188,7 @@ public class MatchTests
 	[Fact]
 	public void DeadCarrierDropsTheBlockedFlagAndRespawns()
 	{
-		GameHandlerAll game = Hosted(false, false);
+		GameHandlerAll game = Hosted(false);
 		GameObject flag = GameObject.FindGameObjectsWithTag("Flag")[0];
 		Me().position = flag.transform.position;
 		Host.Run(2);
@@ -201,7 +205,7 @@ public class MatchTests
 	[Fact]
 	public void WavesStartAtTheirSpawnTimesAndTheLastGapRepeats()
 	{
-		Hosted(true, false, 1f, 2f);
+		Hosted(true, 1f, 2f);
 		Assert.Equal(0, GameControll.wave_round);
 		Host.Run(60);
 		Assert.Equal(1, GameControll.wave_round);
@@ -217,7 +221,7 @@ public class MatchTests
 	{
 		foreach (int stored in new[] { 5, 0 })
 		{
-			Hosted(true, false, 0.2f, 1000f);
+			Hosted(true, 0.2f, 1000f);
 			MyPlayerPrefs.SetInt("Highscore: 0", stored);
 			Die(Me().gameObject);
 			Assert.Equal(stored == 5 ? 5 : 1, MyPlayerPrefs.GetInt("Highscore: 0"));
@@ -227,7 +231,7 @@ public class MatchTests
 	[Fact]
 	public void WinningTheHighestCaptureLevelUnlocksTheNext()
 	{
-		GameHandlerAll game = Hosted(false, false);
+		GameHandlerAll game = Hosted(false);
 		game.Side2();
 		game.Side2();
 		game.Side2();
@@ -241,7 +245,7 @@ public class MatchTests
 	[Fact]
 	public void AnnouncementListsAJoinButton()
 	{
-		Hosted(false, false);
+		Hosted(false);
 		Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
 		Host.Run(40);
 		string text = receiver.getReceived();
@@ -258,9 +262,11 @@ public class MatchTests
 	[Fact]
 	public void FighterSpeedIsTheSameInASecondMatch()
 	{
-		Hosted(true, false, 1000f);
+		Hosted(true, 1000f);
 		float speed = PlayerControll.speed;
-		Hosted(true, false, 1000f);
+		Application.LoadLevel("LevelManager");
+		Host.Run(10);
+		StartServer(1000f);
 		Assert.Equal(speed, PlayerControll.speed);
 	}
 }
