@@ -21,7 +21,6 @@ public static class Scenes
 	public static void Register()
 	{
 		Fresh();
-		roots.Clear();
 		Host.Scenes[First] = Intro;
 		Host.Scenes["LevelManager"] = Menu;
 		Host.Scenes["Gameroom"] = Game;
