@@ -238,8 +238,10 @@ public static class Scenes
 		Btn("ButtonCloseSettings", set, () => c.CloseSettings());
 		Transform page = Off(Go("GraficAndSound", set)).transform;
 		c.sound_toggle = Add<Toggle>("SoundToggle", page);
+		c.sound_toggle.onValueChanged.AddListener(() => c.OnSoundToggleChanged());
 		c.sound_slider = Add<Slider>("SoundSlider", page);
 		c.music_toggle = Add<Toggle>("MusicToggle", page);
+		c.music_toggle.onValueChanged.AddListener(() => c.OnMusicToggleChanged());
 		c.music_slider = Add<Slider>("MusicSlider", page);
 		c.explosion_toggle = Add<Toggle>("ExplosionToggle", page);
 		page = Off(Go("Gameplay", set)).transform;

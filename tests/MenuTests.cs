@@ -97,7 +97,7 @@ public class MenuTests
 		Click("ButtonShowSettings");
 		Click("GraficAndSoundButton");
 		Assert.True(GameObject.Find("GraficAndSound"));
-		c.music_slider.value = 0f;
+		c.music_toggle.isOn = false;
 		c.sound_slider.value = 0f;
 		AudioSource music = GameObject.Find("Music").GetComponent<AudioSource>();
 		Assert.True(music.isPlaying);
@@ -106,6 +106,8 @@ public class MenuTests
 		Assert.Equal(1, PlayerPrefs.GetInt("Play Music"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Play Sound"));
 		Assert.False(music.isPlaying);
+		c.sound_toggle.isOn = true;
+		Assert.Equal(0.5f, c.sound_slider.value);
 		SoundControll sound = new GameObject("Sound").AddComponent<SoundControll>();
 		sound.PlaySound(0);
 		Host.Frame();

@@ -45,7 +45,12 @@ namespace UnityEngine.UI
     }
 
     public class Button : Selectable { public UnityEvent onClick = new UnityEvent(); }
-    public class Toggle : Selectable { public bool isOn; }
+    public class Toggle : Selectable
+    {
+        public UnityEvent onValueChanged = new UnityEvent();
+        [SerializeField] bool on;
+        public bool isOn { get { return on; } set { if (on != value) { on = value; onValueChanged.Invoke(); } } }
+    }
     public class Slider : Selectable { public float value; }
     public class InputField : Selectable { public string text = ""; }
 }
