@@ -95,6 +95,12 @@ public class ShopTests
         Click("LoadLevelManager");
         Host.Run(90);
         Assert.Equal(0f, panel.anchoredPosition3D.x, 0);
+        Click("ShowAdvertisment");
+        Assert.True(Ads.will_show);
+        Ads.is_showing = true;
+        Click("LoadLevelManager");
+        Assert.Equal("Shop", Application.loadedLevelName);
+        Ads.is_showing = false;
         Click("LoadLevelManager");
         Assert.Equal("LevelManager", Application.loadedLevelName);
     }
