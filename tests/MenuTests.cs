@@ -161,6 +161,31 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void DraggingTheCarouselSelectsTheCentredLevelAndIgnoresClicksUntilReleased()
+	{
+		Host.Reset();
+		Scenes.Register();
+		GameControll c = Menu();
+		Click("ButtonFreePlay");
+		Input.mousePosition = new Vector3(640, 600, 0);
+		Host.Run(20);
+		Assert.Equal(450f, c.x_side, 0);
+		Input.PressMouse(0);
+		Host.Frame();
+		Input.mousePosition = new Vector3(440, 600, 0);
+		Host.Frame();
+		Assert.Equal(200f, c.x_side, 0);
+		Assert.Equal(1, GameControll.level);
+		Click("ButtonLevel 3");
+		Assert.Equal(1, GameControll.level);
+		Input.ReleaseMouse(0);
+		Host.Run(60);
+		Assert.Equal(0f, c.x_side, 0);
+		Click("ButtonLevel 3");
+		Assert.Equal(2, GameControll.level);
+	}
+
+	[Fact]
 	public void AnnouncedHostIsListedAndJoined()
 	{
 		Host.Reset();
