@@ -143,7 +143,8 @@ public class GameHandlerAll : MonoBehaviour {
 			b.me_speed = 1f + GameControll.difficulty * 0.5f;
 		}
 		bots.Add(bot);
-		MiniMap.bots.Add(bot);
+		// Team mates show on the minimap beside the players, rivals as bots.
+		(isTeam1 ? MiniMap.other_players : MiniMap.bots).Add(bot);
 	}
 
 	void Update () {
