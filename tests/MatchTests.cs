@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class MatchTests
@@ -9,15 +10,24 @@ public class MatchTests
 	// Waves come at the given times; the editor's mouse aims and fires.
 	static GameHandlerAll Hosted(bool free, params float[] waves)
 	{
+		Menu(true, free);
+		return StartServer(waves);
+	}
+
+	// The menu of a fresh game, in the editor or on the phone (the host's default).
+	static void Menu(bool editor, bool free)
+	{
 		Host.Reset();
 		Scenes.Register();
-		Application.isEditor = true;
-		Application.platform = RuntimePlatform.LinuxEditor;
+		if (editor)
+		{
+			Application.isEditor = true;
+			Application.platform = RuntimePlatform.LinuxEditor;
+		}
 		GameControll.isFreePlay = free;
 		Application.LoadLevel("LevelManager");
 		Host.Run(10);
 		GameControll.gameControll.name_field.text = "Bob";
-		return StartServer(waves);
 	}
 
 	static GameHandlerAll StartServer(params float[] waves)
@@ -268,5 +278,131 @@ public class MatchTests
 		Host.Run(10);
 		StartServer(1000f);
 		Assert.Equal(speed, PlayerControll.speed);
+	}
+
+	// A finger on the phone's screen for some frames, the last one ending it, then lifted. The
+	// sticks' centres lie 148 px in from the bottom corners of the 1280 x 720 screen.
+	static void Press(float x, float y, int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i == frames - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+			Input.touches = new[] { new Touch { position = new Vector2(x, y), phase = phase } };
+			Host.Frame();
+		}
+		Input.touches = new Touch[0];
+		Host.Frame();
+	}
+
+	[Fact]
+	public void FighterRunsAimsShootsAndReloadsByTouch()
+	{
+		Menu(false, true);
+		GameHandlerAll game = StartServer(1000f);
+		Vector3 start = Me().position;
+		Transform feet = Me().FindChild("Feet");
+		Press(248f, 148f, 10);
+		Assert.True(Me().position.x > start.x + 0.4f);
+		Assert.NotEqual(0f, feet.GetChild(0).localPosition.x);
+		Assert.Equal(-feet.GetChild(0).localPosition.x, feet.GetChild(1).localPosition.x, 4);
+
+		Image fill = GameObject.Find("ClipSize").GetComponentInChildren<Image>();
+		Press(1132f, 248f, 8);
+		Host.Frame();
+		Assert.True(PlayerControll.look_dir.x > 0.5f);
+		Assert.True(GameObject.Find(GameControll.ipAddress).GetComponent<Rigidbody>().velocity.x > 5f);
+		Assert.Equal(14f / 15f, fill.fillAmount);
+
+		GameObject reloading = GameObject.Find("Canvas").transform.FindChild("Reloading").gameObject;
+		EventSystem.current.currentSelectedGameObject = fill.transform.parent.gameObject;
+		Host.Run(2);
+		Assert.True(reloading.activeSelf);
+		Assert.Equal("Reloading...", reloading.GetComponent<Text>().text);
+		EventSystem.current.currentSelectedGameObject = null;
+		Host.Run(8);
+		Assert.False(reloading.activeSelf);
+		Assert.Equal(1f, fill.fillAmount);
+		for (int i = 0; i < 15; i++)
+		{
+			Press(1132f, 248f, 3);
+		}
+		Host.Run(2);
+		Assert.True(reloading.activeSelf);
+		Host.Run(120);
+		Assert.False(reloading.activeSelf);
+
+		for (int i = 0; i < 3; i++)
+		{
+			Write(PlayerControll.me_gameObject);
+		}
+		Host.Run(60);
+		Assert.Equal("FPS: 59", GameObject.Find("FPS").GetComponent<Text>().text);
+		Assert.Equal("Sendrate: 3 (15)", GameObject.Find("Sendrate").GetComponent<Text>().text);
+
+		GameObject label = Camera.main.GetComponent<CameraFollow>().name_real[0];
+		Assert.Equal("Bob", label.GetComponent<GUIText>().text);
+		Assert.Equal(0.58f, label.transform.position.y, 3);
+		game.Damage(Me().position, Me().gameObject, "bot", 46, true, false);
+		Host.Run(60);
+		Assert.Equal(0.048f, GameObject.Find("Live").transform.GetChild(0).localScale.x, 3);
+
+		GameControll.spawn_times[0] = 0f;
+		Host.Run(2);
+		Vector3 bot = Bot(0).transform.position;
+		Vector3 dot = new Vector3((bot.x + 16f) / 32f * 200f - 378f, (bot.z + 9f) / 18f * 200f - 218f, 0f);
+		List<Vector3> points = new List<Vector3>();
+		Transform canvas = GameObject.Find("Canvas").transform;
+		for (int i = 0; i < canvas.childCount; i++)
+		{
+			points.Add(canvas.GetChild(i).GetComponent<RectTransform>().anchoredPosition3D);
+		}
+		Assert.Contains(dot, points);
+	}
+
+	// Upgrade levels count up to 10 only; skin 0's damage level 2 adds a tenth: 27 + 3.
+	[Fact]
+	public void WeaponUpgradesStopAtLevelTen()
+	{
+		Menu(true, true);
+		MyPlayerPrefs.SetInt("DamageWeapon0", 15);
+		MyPlayerPrefs.SetInt("ClipSizeWeapon0", 12);
+		StartServer(1000f);
+		Fire(1);
+		Assert.Equal(30, GameObject.Find(GameControll.ipAddress).GetComponent<ShotControll>().damage);
+		Assert.Equal(44f / 45f, GameObject.Find("ClipSize").GetComponentInChildren<Image>().fillAmount);
+	}
+
+	[Fact]
+	public void FlagCarrierRunsThirtyPercentFaster()
+	{
+		Hosted(false);
+		Me().position = GameObject.FindGameObjectsWithTag("Flag")[0].transform.position;
+		Input.axes["Horizontal"] = 1f;
+		Host.Run(4);
+		Assert.Equal(Me().gameObject, FlagControll.fixedTo);
+		Assert.Equal(1.3f * PlayerControll.speed, Me().GetComponent<Rigidbody>().velocity.x, 4);
+	}
+
+	// In team matches the map is wider; team mates, bots too, show green and rivals red.
+	[Fact]
+	public void MinimapShowsTeamMatesGreenAndRivalsRed()
+	{
+		Hosted(false);
+		List<Color> colors = new List<Color>();
+		Transform canvas = GameObject.Find("Canvas").transform;
+		for (int i = 0; i < canvas.childCount; i++)
+		{
+			Image dot = canvas.GetChild(i).GetComponent<Image>();
+			if (dot)
+			{
+				colors.Add(dot.color);
+				if (dot.color.b == 1f)
+				{
+					Assert.Equal((Me().position.x + 16f) / 32f * 360f - 538f, dot.GetComponent<RectTransform>().anchoredPosition3D.x, 3);
+				}
+			}
+		}
+		Assert.Equal(2, colors.FindAll(c => c.g == 1f).Count);
+		Assert.Equal(3, colors.FindAll(c => c.r == 1f).Count);
 	}
 }
