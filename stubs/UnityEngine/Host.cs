@@ -149,15 +149,13 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal IEnumerator e;
         internal MonoBehaviour owner;
@@ -208,7 +206,7 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)unscaled; } }
     }
 
-    public enum RuntimePlatform { WindowsEditor, LinuxEditor, Android }
+    public enum RuntimePlatform { LinuxEditor, Android }
 
     public static class Application
     {
@@ -244,7 +242,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum KeyCode { None, LeftShift }
+    public enum KeyCode { LeftShift }
 
     // The host sets mousePosition, touches and axes, and presses buttons and keys between frames.
     public static class Input
@@ -252,22 +250,21 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         public static Touch[] touches = new Touch[0];
         public static Dictionary<string, float> axes = new Dictionary<string, float>();
-        static HashSet<int> held = new HashSet<int>(), down = new HashSet<int>(), up = new HashSet<int>();
+        static HashSet<int> held = new HashSet<int>(), down = new HashSet<int>();
         static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static void PressMouse(int button) { held.Add(button); down.Add(button); }
-        public static void ReleaseMouse(int button) { held.Remove(button); up.Add(button); }
+        public static void ReleaseMouse(int button) { held.Remove(button); }
         public static void SetKey(KeyCode key, bool pressed) { if (pressed) keys.Add(key); else keys.Remove(key); }
 
         public static bool GetMouseButton(int button) { return held.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(button); }
-        public static bool GetMouseButtonUp(int button) { return up.Contains(button); }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static float GetAxisRaw(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
         public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }
 
-        internal static void EndFrame() { down.Clear(); up.Clear(); }
+        internal static void EndFrame() { down.Clear(); }
         internal static void Reset()
         {
             mousePosition = Vector3.zero; touches = new Touch[0];
