@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RPCMode { Server, Others, OthersBuffered, All, AllBuffered }
+    public enum RPCMode { Server, All, AllBuffered }
     public enum NetworkDisconnection { LostConnection, Disconnected }
     public enum NetworkConnectionError { NoError }
 
@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public static class Network
     {
-        public static bool isServer { get; private set; }
+        internal static bool isServer;
         public static bool isClient { get; private set; }
         public static int sendRate = 15;
         public static NetworkPlayer player { get { return new NetworkPlayer { ipAddress = "127.0.0.1" }; } }
@@ -128,13 +128,11 @@ namespace UnityEngine
         readonly List<object> values;
         int next;
         public bool isWriting { get; }
-        public bool isReading { get { return !isWriting; } }
 
         public BitStream() { values = new List<object>(); isWriting = true; }
         public BitStream(BitStream written) { values = written.values; }
 
         public void Serialize(ref bool value) { Pass(ref value); }
-        public void Serialize(ref int value) { Pass(ref value); }
         public void Serialize(ref float value) { Pass(ref value); }
         public void Serialize(ref Vector3 value) { Pass(ref value); }
         public void Serialize(ref Quaternion value) { Pass(ref value); }

@@ -6,16 +6,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Impulse }
+    public enum ForceMode { Impulse }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f;
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            velocity += mode == ForceMode.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
-        }
+        public void AddForce(Vector3 force, ForceMode mode) { velocity += force; }
     }
 
     // An axis-aligned box at the object's position, sized by its scale.
@@ -34,10 +30,8 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Collider collider;
+        public Transform transform;
         public Vector3 point;
-        public float distance;
-        public Transform transform { get { return collider ? collider.transform : null; } }
     }
 
     public static class Physics
@@ -107,7 +101,7 @@ namespace UnityEngine
                     || !Slab(origin.z, d.z, min.z, max.z, ref t0, ref t1) || t0 < 0 || t0 > t1 || t0 > best) continue;
                 best = t0;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, point = origin + d * t0, distance = t0 };
+                hitInfo = new RaycastHit { transform = c.transform, point = origin + d * t0 };
             }
             return found;
         }
