@@ -62,7 +62,7 @@ namespace UnityEngine
             throw new Exception("Resources: no component type named " + name);
         }
 
-        // A field or property of that name, at any access level.
+        // A field of that name, at any access level.
         static void Set(object target, string name, JsonElement value)
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -70,8 +70,6 @@ namespace UnityEngine
             {
                 var f = t.GetField(name, all);
                 if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
-                var p = t.GetProperty(name, all);
-                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
             }
             throw new Exception("Resources: " + target.GetType().Name + " has no field " + name);
         }
@@ -80,17 +78,13 @@ namespace UnityEngine
         {
             switch (v.ValueKind)
             {
-                case JsonValueKind.String: return t.IsEnum ? Enum.Parse(t, v.GetString()) : v.GetString();
-                case JsonValueKind.Number: return t.IsEnum ? Enum.ToObject(t, v.GetInt32()) : System.Convert.ChangeType(v.GetDouble(), t);
+                case JsonValueKind.String: return v.GetString();
+                case JsonValueKind.Number: return System.Convert.ChangeType(v.GetDouble(), t);
                 case JsonValueKind.True: return true;
                 case JsonValueKind.False: return false;
                 case JsonValueKind.Array:
                     var items = new List<JsonElement>(v.EnumerateArray());
-                    float F(int i) { return i < items.Count ? items[i].GetSingle() : 0f; }
-                    if (t == typeof(Vector2)) return new Vector2(F(0), F(1));
-                    if (t == typeof(Vector3)) return new Vector3(F(0), F(1), F(2));
-                    if (t == typeof(Vector4)) return new Vector4(F(0), F(1), F(2), F(3));
-                    if (t == typeof(Color)) return new Color(F(0), F(1), F(2), items.Count > 3 ? F(3) : 1f);
+                    if (t == typeof(Vector3)) return new Vector3(items[0].GetSingle(), items[1].GetSingle(), items[2].GetSingle());
                     if (t.IsArray)
                     {
                         var arr = Array.CreateInstance(t.GetElementType(), items.Count);
