@@ -23,7 +23,6 @@ namespace UnityEngine
         public static bool operator !=(NetworkViewID a, NetworkViewID b) { return a.id != b.id; }
         public override bool Equals(object o) { return o is NetworkViewID v && v.id == id; }
         public override int GetHashCode() { return id; }
-        public override string ToString() { return "ViewID " + id; }
     }
 
     public struct NetworkMessageInfo { }

@@ -57,8 +57,7 @@ namespace UnityEngine
             for (int i = 0; i < cols.Count; i++)
             {
                 var a = cols[i];
-                bool ab = a.GetComponent<Rigidbody>() != null;
-                if (!ab) continue;
+                if (a.GetComponent<Rigidbody>() == null) continue;
                 a.Box(out var amin, out var amax);
                 for (int j = 0; j < cols.Count; j++)
                 {
