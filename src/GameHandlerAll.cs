@@ -83,17 +83,17 @@ public class GameHandlerAll : MonoBehaviour {
 			FlagControll.gameObject_flag = flag;
 			// The goals lie twice as far out as the spawn points, where carrying bots head, deep enough
 			// for a bot that stops short: Side 1 on team 1's side (-x).
-			CreateSide("Side 1", GetSpawnPoint(new Vector3[]{}, false, true, null).x * 2f);
-			CreateSide("Side 2", GetSpawnPoint(new Vector3[]{}, false, false, null).x * 2f);
+			CreateSide("Side 1", SpawnPoint(true).x * 2f);
+			CreateSide("Side 2", SpawnPoint(false).x * 2f);
 
 			for (int i = PlayerControll.player_real.Count; i < 3; i++)
 			{
-				SpawnBot(true, GetSpawnPoint(new Vector3[]{}, false, true, null));
+				SpawnBot(true, SpawnPoint(true));
 			}
 			int bots2 = 3 + MyPlayerPrefs.GetInt("CaptureLevelCurrent");
 			for (int i = 0; i < bots2; i++)
 			{
-				SpawnBot(false, GetSpawnPoint(new Vector3[]{}, false, false, null));
+				SpawnBot(false, SpawnPoint(false));
 			}
 		}
 	}
@@ -107,7 +107,7 @@ public class GameHandlerAll : MonoBehaviour {
 	}
 
 	void CreateMe () {
-		Vector3 spawn = GetSpawnPoint(new Vector3[]{}, false, true, null);
+		Vector3 spawn = SpawnPoint(true);
 		GameObject me = Network.Instantiate(Resources.Load("Player"), spawn, Quaternion.identity, 0) as GameObject;
 		PlayerControll.me_gameObject = me;
 		MiniMap.me_player = me;
@@ -231,6 +231,10 @@ public class GameHandlerAll : MonoBehaviour {
 
 	WorldSettings GetWorldSettings () {
 		return GameObject.Find("Worlds").transform.FindChild("World" + GameControll.world).GetChild(0).GetComponent<WorldSettings>();
+	}
+
+	Vector3 SpawnPoint (bool isTeam1) {
+		return GetSpawnPoint(new Vector3[]{}, false, isTeam1, null);
 	}
 
 	public Vector3 GetSpawnPoint (Vector3[] taken, bool isPlayer, bool isTeam1, GameObject who) {
@@ -450,7 +454,7 @@ public class GameHandlerAll : MonoBehaviour {
 	IEnumerator RespawnPlayer (GameObject player) {
 		Transform body = player.transform.GetChild(0);
 		yield return new WaitForSeconds(3f);
-		body.position = GetSpawnPoint(new Vector3[]{}, false, GetPlayerTeam1(player), player);
+		body.position = SpawnPoint(GetPlayerTeam1(player));
 		player.GetComponent<PlayerData>().live.Add(100f);
 		if (player == PlayerControll.me_gameObject)
 		{
@@ -463,7 +467,7 @@ public class GameHandlerAll : MonoBehaviour {
 		bot.SetInactive();
 		bot.transform.position = new Vector3(1000f, 1f, 1000f);
 		yield return new WaitForSeconds(3f);
-		bot.transform.position = GetSpawnPoint(new Vector3[]{}, false, bot.isTeam1, bot.gameObject);
+		bot.transform.position = SpawnPoint(bot.isTeam1);
 		bot.SetActive();
 	}
 

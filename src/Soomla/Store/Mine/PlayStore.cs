@@ -1,5 +1,3 @@
-using Soomla.Store;
-
 namespace Soomla.Store.Mine
 {
 	/// <summary>
