@@ -25,7 +25,6 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object x ? this == x : o == null && dead; }
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
 

@@ -14,10 +14,8 @@ namespace UnityEngine
         internal static Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
         static Dictionary<string, Type> types = new Dictionary<string, Type>();
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         // No such file: null.
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path, Type systemTypeInstance = null)
         {
             if (!cache.TryGetValue(path, out var g))
             {
