@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { if (obj) Host.doomed.Add(obj); }
         public static void DestroyImmediate(Object obj) { if (obj) obj.Kill(); }
-        public static void DontDestroyOnLoad(Object obj) { (obj as GameObject ?? ((Component)obj).gameObject).keep = true; }
+        public static void DontDestroyOnLoad(Object obj) { ((GameObject)obj).keep = true; }
 
         internal virtual void Kill() { dead = true; }
 
