@@ -80,30 +80,30 @@ namespace UnityEngine
             foreach (var c in go.comps.ToArray()) if (c is MonoBehaviour b && !b.dead) Call(b, message, args);
         }
 
-        // Behaviours of active objects in the scene, in creation order.
-        internal static List<MonoBehaviour> Live()
+        // Components of active objects in the scene, in creation order.
+        internal static List<T> All<T>()
         {
-            var l = new List<MonoBehaviour>();
+            var l = new List<T>();
             foreach (var g in objects)
                 if (!g.dead && g.activeInHierarchy)
-                    foreach (var c in g.comps) if (c is MonoBehaviour b) l.Add(b);
+                    foreach (var c in g.comps) if (c is T t) l.Add(t);
             return l;
         }
 
         internal static void Broadcast(string message, params object[] args)
         {
-            foreach (var b in Live()) if (b.en && !b.dead && b.go.activeInHierarchy) Call(b, message, args);
+            foreach (var b in All<MonoBehaviour>()) if (b.en && !b.dead && b.go.activeInHierarchy) Call(b, message, args);
         }
 
         static void Starts()
         {
-            foreach (var b in Live())
+            foreach (var b in All<MonoBehaviour>())
                 if (!b.started && b.awoken && b.en && !b.dead && b.go.activeInHierarchy) { b.started = true; Call(b, "Start"); }
         }
 
         static void Each(string message, bool cameras = false)
         {
-            foreach (var b in Live())
+            foreach (var b in All<MonoBehaviour>())
                 if (b.started && b.en && !b.dead && b.go.activeInHierarchy && (!cameras || b.go.GetComponent<Camera>() != null))
                     Call(b, message);
         }

@@ -38,20 +38,11 @@ namespace UnityEngine
     {
         internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<T> All<T>() where T : Component
-        {
-            var l = new List<T>();
-            foreach (var g in Host.objects)
-                if (!g.dead && g.activeInHierarchy)
-                    foreach (var c in g.comps) if (c is T t) l.Add(t);
-            return l;
-        }
-
         // One step: bodies move, then pairs that start to overlap (a trigger, a body) get OnTriggerEnter.
         internal static void Step()
         {
-            foreach (var r in All<Rigidbody>()) r.transform.position += r.velocity * Time.fixedDeltaTime;
-            var cols = All<Collider>();
+            foreach (var r in Host.All<Rigidbody>()) r.transform.position += r.velocity * Time.fixedDeltaTime;
+            var cols = Host.All<Collider>();
             var now = new HashSet<(Collider, Collider)>();
             var started = new List<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
@@ -92,7 +83,7 @@ namespace UnityEngine
             if (d == Vector3.zero) return false;
             float best = maxDistance;
             bool found = false;
-            foreach (var c in All<Collider>())
+            foreach (var c in Host.All<Collider>())
             {
                 c.Box(out var min, out var max);
                 float t0 = float.NegativeInfinity, t1 = float.PositiveInfinity;
@@ -142,11 +133,10 @@ namespace UnityEngine
             get
             {
                 Camera first = null;
-                foreach (var g in Host.objects)
+                foreach (var c in Host.All<Camera>())
                 {
-                    var c = g.dead || !g.activeInHierarchy ? null : g.GetComponent<Camera>();
-                    if (c == null || !c.enabled) continue;
-                    if (g.tag == "MainCamera") return c;
+                    if (!c.enabled) continue;
+                    if (c.tag == "MainCamera") return c;
                     if (first == null) first = c;
                 }
                 return first;
