@@ -92,19 +92,19 @@ namespace UnityEngine
 
         internal static void Broadcast(string message, params object[] args)
         {
-            foreach (var b in All<MonoBehaviour>()) if (b.en && !b.dead && b.go.activeInHierarchy) Call(b, message, args);
+            foreach (var b in All<MonoBehaviour>()) if (b.live) Call(b, message, args);
         }
 
         static void Starts()
         {
             foreach (var b in All<MonoBehaviour>())
-                if (!b.started && b.awoken && b.en && !b.dead && b.go.activeInHierarchy) { b.started = true; Call(b, "Start"); }
+                if (!b.started && b.awoken && b.live) { b.started = true; Call(b, "Start"); }
         }
 
         static void Each(string message, bool cameras = false)
         {
             foreach (var b in All<MonoBehaviour>())
-                if (b.started && b.en && !b.dead && b.go.activeInHierarchy && (!cameras || b.go.GetComponent<Camera>() != null))
+                if (b.started && b.live && (!cameras || b.go.GetComponent<Camera>() != null))
                     Call(b, message);
         }
 

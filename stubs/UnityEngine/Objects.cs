@@ -291,6 +291,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool en = true, awoken, started;
+        internal bool live { get { return en && !dead && go.activeInHierarchy; } }
         public bool enabled
         {
             get { return en; }
@@ -311,7 +312,7 @@ namespace UnityEngine
                 if (this is NetworkView v && v.viewID == default(NetworkViewID)) v.viewID = Network.AllocateViewID();
                 Host.Call(this, "Awake");
             }
-            if (en && !dead && go.activeInHierarchy) Host.Call(this, "OnEnable");
+            if (live) Host.Call(this, "OnEnable");
         }
     }
 
