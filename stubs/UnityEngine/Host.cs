@@ -32,10 +32,7 @@ namespace UnityEngine
             while (Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= Time.scaled + 1e-7)
             {
                 fixedTime += Time.fixedDeltaTime;
-                Time.inFixed = true;
-                Each("FixedUpdate");
                 Physics.Step();
-                Time.inFixed = false;
             }
             Starts();
             Each("Update");
@@ -197,11 +194,10 @@ namespace UnityEngine
     public static class Time
     {
         internal static double scaled, unscaled;
-        internal static bool inFixed;
         public static float unscaledDeltaTime = 1f / 60f;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float deltaTime { get { return inFixed ? fixedDeltaTime : unscaledDeltaTime * timeScale; } }
+        public static float deltaTime { get { return unscaledDeltaTime * timeScale; } }
         public static float time { get { return (float)scaled; } }
         public static float unscaledTime { get { return (float)unscaled; } }
     }
