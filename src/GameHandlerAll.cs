@@ -132,6 +132,8 @@ public class GameHandlerAll : MonoBehaviour {
 		side.transform.position = new Vector3(x, 1f, 0f);
 		side.transform.localScale = new Vector3(6f, 4f, 40f);
 		side.AddComponent<BoxCollider>().isTrigger = true;
+		// Shots fly through packs, so a goal tagged as one lets them pass; the flag scores by name.
+		side.tag = "Pack";
 	}
 
 	void SpawnBot (bool isTeam1, Vector3 position) {
@@ -220,7 +222,9 @@ public class GameHandlerAll : MonoBehaviour {
 	/// </summary>
 	void Announce () {
 		last_announce = Time.unscaledTime;
-		string text = GameControll.world + "" + GameControll.player_name.Length + GameControll.player_name
+		// The name's length is one digit, so at most its first 9 characters are announced.
+		string name_ = GameControll.player_name.Length > 9 ? GameControll.player_name.Substring(0, 9) : GameControll.player_name;
+		string text = GameControll.world + "" + name_.Length + name_
 			+ GameControll.bundle_version_code.Length + GameControll.bundle_version_code + "A" + GameControll.ipAddress;
 		byte[] data = Encoding.UTF8.GetBytes(text);
 		UdpClient udp = new UdpClient();
@@ -355,12 +359,21 @@ public class GameHandlerAll : MonoBehaviour {
 	}
 
 	public void Damage (Vector3 position, GameObject hit, string shot_name, int damage, bool large, bool isTeam1) {
+		if (ended)
+		{
+			return;
+		}
 		bool team_match = !GameControll.isFreePlay && !GameControll.isStoryPlay;
 		bool versus = GameControll.isFreePlay && GameControll.isVersus;
 		GameObject shooter = GameObject.Find("player: " + shot_name);
 
 		if (hit.tag == "Player")
 		{
+			// A second shot in the same step finds the fighter already dead.
+			if (!hit.activeSelf)
+			{
+				return;
+			}
 			GameObject player = hit.transform.parent.gameObject;
 			// Team mates are spared unless friendly fire is on; in versus everyone is a rival.
 			if (!GameControll.isFriendlyFire && !versus && GetPlayerTeam1(player) == isTeam1)
@@ -398,7 +411,7 @@ public class GameHandlerAll : MonoBehaviour {
 		else if (hit.tag == "Bot")
 		{
 			BotControll bot = hit.GetComponent<BotControll>();
-			if (!GameControll.isFriendlyFire && bot.isTeam1 == isTeam1)
+			if (bot.live <= 0f || !GameControll.isFriendlyFire && bot.isTeam1 == isTeam1)
 			{
 				return;
 			}
@@ -480,6 +493,10 @@ public class GameHandlerAll : MonoBehaviour {
 	}
 
 	void Goal (bool isTeam1) {
+		if (ended)
+		{
+			return;
+		}
 		if (isTeam1)
 		{
 			score1++;

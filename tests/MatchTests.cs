@@ -94,7 +94,11 @@ public class MatchTests
 		GameHandlerAll game = Hosted(true, 0.2f, 1000f);
 		BotControll bot = Bot(0);
 		bot.transform.position = Me().position + new Vector3(6f, 0f, 0f);
-		Host.Run(300);
+		// The agent turns the chasing bot toward the player before it is within 2.5 units.
+		Host.Run(30);
+		Assert.True(Vector3.Distance(bot.transform.position, Me().position) > 2.5f);
+		Assert.True(bot.transform.forward.x < -0.99f);
+		Host.Run(270);
 		Assert.Equal(Me(), bot.target);
 		Assert.True(game.me_live < 100f);
 		Assert.Equal(game.me_live, PlayerControll.me_live);
@@ -114,6 +118,63 @@ public class MatchTests
 		Assert.Null(FlagControll.fixedTo);
 		Assert.Equal(new Vector3(0f, 1f, 0f), flag.transform.position);
 		Assert.Contains("Team 1 1 : 0 Team 2", GameObject.Find("DebugChat").GetComponentInChildren<Text>().text);
+	}
+
+	// Shots fly through the goal volumes: one from the player crosses Side 2 and hits a bot behind it.
+	[Fact]
+	public void ShotCrossesAGoalAndHitsABotBehindIt()
+	{
+		GameHandlerAll game = Hosted(false);
+		Vector3 side = GameObject.Find("Side 2").transform.position;
+		float s = side.x > 0f ? 1f : -1f;
+		BotControll bot = Bot(0);
+		bot.SetInactive();
+		bot.transform.position = side + new Vector3(s * 5f, 0f, 0f);
+		game.Shot(side - new Vector3(s * 4f, 0f, 0f), new Vector3(s * 30f, 0f, 0f), 0, Network.AllocateViewID(), GameControll.ipAddress, 10, false);
+		Host.Run(30);
+		Assert.Equal(50f, bot.live);
+	}
+
+	// Two shots that enter one fighter in the same step count one death, or one kill.
+	[Fact]
+	public void TwoShotsInOneStepCountOneDeathAndOneKill()
+	{
+		GameHandlerAll game = Hosted(false);
+		Transform shooter = new GameObject("Shooter").transform;
+		shooter.position = Me().position + new Vector3(0f, 0f, 1.7f);
+		shooter.LookAt(Me().position);
+		game.ShotBot(shooter, 1000, true, false);
+		game.ShotBot(shooter, 1000, true, false);
+		Host.Run(5);
+		Assert.False(Me().gameObject.activeSelf);
+		Assert.Equal(1, GameControll.my_deaths);
+
+		BotControll bot = Bot(0);
+		bot.SetInactive();
+		for (int i = 0; i < 2; i++)
+		{
+			game.Shot(bot.transform.position - new Vector3(0f, 0f, 0.7f), new Vector3(0f, 0f, 6f), 0, Network.AllocateViewID(), GameControll.ipAddress, 1000, false);
+		}
+		Host.Run(5);
+		Assert.Equal(1, GameControll.my_kills);
+	}
+
+	// A match lost on time takes no goals or hits afterwards: no unlock for a later 3 : 0.
+	[Fact]
+	public void NothingCountsAfterTheMatchHasEnded()
+	{
+		GameHandlerAll game = Hosted(false);
+		GameHandlerAll.time_game = 240f;
+		Host.Run(1);
+		Text chat = GameObject.Find("DebugChat").GetComponentInChildren<Text>();
+		Assert.Contains("You lost!", chat.text);
+		game.Side2();
+		game.Side2();
+		game.Side2();
+		Die(Me().gameObject);
+		Assert.DoesNotContain("Goal!", chat.text);
+		Assert.Equal(0, MyPlayerPrefs.GetInt("CaptureLevel"));
+		Assert.True(Me().gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -255,7 +316,10 @@ public class MatchTests
 	[Fact]
 	public void AnnouncementListsAJoinButton()
 	{
-		Hosted(false);
+		// The announcement carries the first 9 characters of a longer name.
+		Menu(true, false);
+		GameControll.gameControll.name_field.text = "Christopher1";
+		StartServer();
 		Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
 		Host.Run(40);
 		string text = receiver.getReceived();
@@ -264,7 +328,7 @@ public class MatchTests
 		menu.join_panel.SetActive(true);
 		GameControll.ipAddress = "10.0.0.2";
 		menu.SetNewConnection(text);
-		Assert.Equal("Join Bob", menu.join_buttons[0].GetComponentInChildren<Text>().text);
+		Assert.Equal("Join Christoph", menu.join_buttons[0].GetComponentInChildren<Text>().text);
 		Assert.Equal("127.0.0.1", menu.ip_connect[0]);
 		Assert.Equal(3, menu.world_connect[0]);
 	}

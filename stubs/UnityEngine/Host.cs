@@ -36,6 +36,7 @@ namespace UnityEngine
             }
             Starts();
             Each("Update");
+            foreach (var a in All<NavMeshAgent>()) a.Turn();
             foreach (var c in routines.ToArray())
             {
                 if (c.done) continue;

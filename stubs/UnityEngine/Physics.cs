@@ -123,6 +123,8 @@ namespace UnityEngine
                 return d.magnitude <= stoppingDistance ? Vector3.zero : d.normalized * speed;
             }
         }
+        // Once a frame, after Update: the agent faces the way it wants to go.
+        internal void Turn() { var v = desiredVelocity; if (v.sqrMagnitude > 0f) transform.rotation = Quaternion.LookRotation(v); }
     }
 
     // A perspective camera at its transform, field of view 60, aspect from Screen.
