@@ -54,15 +54,24 @@ public static class Program
 				break;
 			case "click":
 				GameObject go = Find(rest);
-				if (go && go.GetComponent<Toggle>())
+				Selectable target = go ? go.GetComponent<Selectable>() : null;
+				if (go && !(target is Button || target is Toggle))
 				{
-					go.GetComponent<Toggle>().isOn = !go.GetComponent<Toggle>().isOn;
+					Console.WriteLine("not a button or toggle: " + rest);
+				}
+				else if (go && !target.interactable)
+				{
+					Console.WriteLine("not interactable: " + rest);
+				}
+				else if (target is Toggle toggle)
+				{
+					toggle.isOn = !toggle.isOn;
 				}
 				else if (go)
 				{
 					// A clicked button stays selected, as in the engine.
 					EventSystem.current.currentSelectedGameObject = go;
-					go.GetComponent<Button>().onClick.Invoke();
+					((Button)target).onClick.Invoke();
 				}
 				break;
 			case "type":
@@ -81,17 +90,24 @@ public static class Program
 				break;
 			case "mouse":
 				Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
+				int button = w.Length > 4 ? int.Parse(w[4]) : 0;
 				if (w[3] == "down")
 				{
-					Input.PressMouse(0);
+					// A press outside the selected button deselects it, as in the engine.
+					EventSystem.current.currentSelectedGameObject = null;
+					Input.PressMouse(button);
 				}
 				else
 				{
-					Input.ReleaseMouse(0);
+					Input.ReleaseMouse(button);
 				}
 				break;
 			case "touch":
 				Touch touch = new Touch { fingerId = int.Parse(w[1]), position = new Vector2(Number(w[2]), Number(w[3])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), w[4], true) };
+				if (touch.phase == TouchPhase.Began)
+				{
+					EventSystem.current.currentSelectedGameObject = null;
+				}
 				touches.RemoveAll(t => t.fingerId == touch.fingerId);
 				touches.Add(touch);
 				Input.touches = touches.ToArray();
@@ -108,6 +124,11 @@ public static class Program
 				break;
 			case "load":
 				Application.LoadLevel(rest);
+				break;
+			case "editor":
+				// The rest of the session runs as in the engine's editor: keyboard and mouse.
+				Application.isEditor = true;
+				Application.platform = RuntimePlatform.LinuxEditor;
 				break;
 			case "scene":
 				Console.WriteLine("scene: " + Application.loadedLevelName);

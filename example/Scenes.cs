@@ -164,7 +164,7 @@ public static class Scenes
 		move.points = new List<Vector3> { new Vector3(0f, 6f, -12f), new Vector3(12f, 6f, 0f), new Vector3(0f, 6f, 12f), new Vector3(-12f, 6f, 0f) };
 		move.look_points = new List<Vector3> { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
 		move.speed = 0.1f;
-		Go("Box").AddComponent<BoxControll>();
+		Box(new Vector3(0f, 0.95f, 0f));
 		Receiver receiver = Add<Receiver>("Receiver");
 		GameObject chat = Go("DebugChat");
 		Go("Background", chat.transform);
@@ -183,7 +183,9 @@ public static class Scenes
 		c.floor_big = new Material { name = "floor_big" };
 
 		Transform canvas = Go("Canvas").transform;
-		c.black_panel = Add<RawImage>("BlackPanel", canvas).gameObject;
+		RawImage black = Add<RawImage>("BlackPanel", canvas);
+		black.color = new Color(0f, 0f, 0f, 0f);
+		c.black_panel = black.gameObject;
 		c.button_free_play = Btn("ButtonFreePlay", canvas, () => c.SetFreePlay()).gameObject;
 		c.button_story_play = Btn("ButtonStoryPlay", canvas, () => c.SetStoryPlay()).gameObject;
 		Transform free = Go("FreePlay", canvas).transform;
@@ -201,6 +203,7 @@ public static class Scenes
 		c.coop_toggle = Add<Toggle>("CoopToggle", free);
 		c.coop_toggle.isOn = true;
 		c.versus_toggle = Add<Toggle>("VersusToggle", free);
+		Group(c.coop_toggle, c.versus_toggle);
 		Transform story = Go("StoryPlay", canvas).transform;
 		c.gameObject_story_play = story.gameObject;
 		c.button_capture_the_flag = Btn("ButtonCaptureTheFlag", story, () => c.SetCaptureTheFlag());
@@ -247,6 +250,7 @@ public static class Scenes
 		page = Off(Go("Gameplay", set)).transform;
 		c.isTwoJoysticks_toggle = Add<Toggle>("TwoJoysticksToggle", page);
 		c.isOneJoysticks_toggle = Add<Toggle>("OneJoystickToggle", page);
+		Group(c.isTwoJoysticks_toggle, c.isOneJoysticks_toggle);
 		c.friendly_fire_toggle = Add<Toggle>("FriendlyFireToggle", page);
 		page = Off(Go("Statistics", set)).transform;
 		foreach (string name in new[] { "TotalKills", "TotalDeaths", "TotalTouchdowns", "TotalMeters" })
@@ -255,6 +259,24 @@ public static class Scenes
 		}
 		Off(set.gameObject);
 		Wake(g);
+	}
+
+	// A toggle group of two: turning one on turns the other off.
+	static void Group(Toggle a, Toggle b)
+	{
+		a.onValueChanged.AddListener(() => { if (a.isOn) b.isOn = false; });
+		b.onValueChanged.AddListener(() => { if (b.isOn) a.isOn = false; });
+	}
+
+	// The box that shots push; in the menu BoxControll holds it still.
+	static void Box(Vector3 position)
+	{
+		GameObject box = Go("Box");
+		box.tag = "Box";
+		box.AddComponent<Rigidbody>();
+		box.AddComponent<BoxCollider>();
+		box.AddComponent<BoxControll>();
+		box.transform.position = position;
 	}
 
 	static AudioClip Clip(string name)
@@ -277,6 +299,8 @@ public static class Scenes
 		Add<Image>("Fill", Add<Button>("ClipSize", canvas).transform);
 		Add<GUITexture>("ButtonRun").gameObject.AddComponent<ButtonControll>();
 		Add<GUITexture>("ButtonShot").gameObject.AddComponent<ButtonControll>().right = true;
+		// In the line of fire of team 1's middle spawn point.
+		Box(new Vector3(-8f, 1f, 0f));
 		// Seen from above, with screen up along +x, as PlayerControll reads the mouse.
 		CameraFollow follow = Cam(new Vector3(0f, 15f, 0f), new Vector3(90f, 90f, 0f)).AddComponent<CameraFollow>();
 		Transform prefabs = Asleep(Go("Prefabs")).transform;

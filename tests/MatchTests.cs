@@ -140,6 +140,8 @@ public class MatchTests
 	public void TwoShotsInOneStepCountOneDeathAndOneKill()
 	{
 		GameHandlerAll game = Hosted(false);
+		// Away from the spawn points, where a team mate may stand in the way.
+		Me().position = new Vector3(-6f, 1f, -8f);
 		Transform shooter = new GameObject("Shooter").transform;
 		shooter.position = Me().position + new Vector3(0f, 0f, 1.7f);
 		shooter.LookAt(Me().position);
@@ -151,6 +153,7 @@ public class MatchTests
 
 		BotControll bot = Bot(0);
 		bot.SetInactive();
+		bot.transform.position = new Vector3(6f, 1f, -8f);
 		for (int i = 0; i < 2; i++)
 		{
 			game.Shot(bot.transform.position - new Vector3(0f, 0f, 0.7f), new Vector3(0f, 0f, 6f), 0, Network.AllocateViewID(), GameControll.ipAddress, 1000, false);
@@ -181,11 +184,8 @@ public class MatchTests
 	public void ShotPushesABox()
 	{
 		Hosted(true, 1000f);
-		GameObject box = new GameObject("Box");
-		box.tag = "Box";
-		box.AddComponent<BoxCollider>();
-		Rigidbody body = box.AddComponent<Rigidbody>();
-		box.transform.position = Me().position + new Vector3(3f, 0f, 0f);
+		Rigidbody body = GameObject.FindGameObjectsWithTag("Box")[0].GetComponent<Rigidbody>();
+		Me().position = body.transform.position - new Vector3(3f, 0f, 0f);
 		Fire(1);
 		Assert.True(body.velocity.x > 0f);
 		Assert.True(GameObject.Find("Explosion"));
@@ -441,7 +441,7 @@ public class MatchTests
 	{
 		Hosted(false);
 		Me().position = GameObject.FindGameObjectsWithTag("Flag")[0].transform.position;
-		Input.axes["Horizontal"] = 1f;
+		Input.SetKey(KeyCode.RightArrow, true);
 		Host.Run(4);
 		Assert.Equal(Me().gameObject, FlagControll.fixedTo);
 		Assert.Equal(1.3f * PlayerControll.speed, Me().GetComponent<Rigidbody>().velocity.x, 4);

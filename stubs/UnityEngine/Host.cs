@@ -239,14 +239,13 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum KeyCode { LeftShift }
+    public enum KeyCode { LeftShift, A, D, S, W, LeftArrow, RightArrow, DownArrow, UpArrow }
 
-    // The host sets mousePosition, touches and axes, and presses buttons and keys between frames.
+    // The host sets mousePosition and touches, and presses buttons and keys between frames.
     public static class Input
     {
         public static Vector3 mousePosition;
         public static Touch[] touches = new Touch[0];
-        public static Dictionary<string, float> axes = new Dictionary<string, float>();
         static HashSet<int> held = new HashSet<int>(), down = new HashSet<int>();
         static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
@@ -257,7 +256,13 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return held.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(button); }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static float GetAxisRaw(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
+        // The default axes: "Horizontal" from A/D and the left/right arrows, "Vertical" from S/W and down/up.
+        public static float GetAxisRaw(string axisName)
+        {
+            if (axisName == "Horizontal") return Held(KeyCode.D, KeyCode.RightArrow) - Held(KeyCode.A, KeyCode.LeftArrow);
+            return Held(KeyCode.W, KeyCode.UpArrow) - Held(KeyCode.S, KeyCode.DownArrow);
+        }
+        static float Held(KeyCode key, KeyCode arrow) { return keys.Contains(key) || keys.Contains(arrow) ? 1f : 0f; }
         public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }
 
@@ -265,7 +270,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             mousePosition = Vector3.zero; touches = new Touch[0];
-            axes.Clear(); held.Clear(); keys.Clear(); EndFrame();
+            held.Clear(); keys.Clear(); EndFrame();
         }
     }
 
