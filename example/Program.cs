@@ -59,7 +59,7 @@ public static class Program
 				{
 					Console.WriteLine("not a button or toggle: " + rest);
 				}
-				else if (go && !target.interactable)
+				else if (target && !target.interactable)
 				{
 					Console.WriteLine("not interactable: " + rest);
 				}
@@ -67,11 +67,11 @@ public static class Program
 				{
 					toggle.isOn = !toggle.isOn;
 				}
-				else if (go)
+				else if (target is Button clicked)
 				{
 					// A clicked button stays selected, as in the engine.
 					EventSystem.current.currentSelectedGameObject = go;
-					((Button)target).onClick.Invoke();
+					clicked.onClick.Invoke();
 				}
 				break;
 			case "type":
