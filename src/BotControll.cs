@@ -229,7 +229,7 @@ public class BotControll : MonoBehaviour {
 					if (Time.unscaledTime - last_raycast > 0.25f)
 					{
 						RaycastHit rc;
-						if (Physics.Raycast(transform.position, transform.forward * 30f, out rc))
+						if (Physics.Raycast(transform.position, transform.forward, out rc, 30f))
 						{
 							ShotNow(rc.transform);
 						}
@@ -269,7 +269,7 @@ public class BotControll : MonoBehaviour {
 				if (Time.unscaledTime - last_shot > me_reload_time){
 					if (Time.unscaledTime - last_raycast > 0.25f){
 						RaycastHit rc;
-						if (Physics.Raycast(transform.position, transform.forward * 30f, out rc))
+						if (Physics.Raycast(transform.position, transform.forward, out rc, 30f))
 						{
 							ShotNow(rc.transform);
 						}
@@ -349,7 +349,7 @@ public class BotControll : MonoBehaviour {
 			if (Time.unscaledTime - last_shot > me_reload_time){
 				if (Time.unscaledTime - last_raycast > 0.25f){
 					RaycastHit rc;
-					if (Physics.Raycast(transform.position, transform.forward * 30f, out rc))
+					if (Physics.Raycast(transform.position, transform.forward, out rc, 30f))
 					{
 						ShotNow(rc.transform);
 					}

@@ -604,6 +604,7 @@ public class GameControll : MonoBehaviour {
 			last_connect[i] = last_connect[i+1];
 			
 			join_buttons[i].SetActive(join_buttons[i+1].activeSelf);
+			join_buttons[i].GetComponentInChildren<Text>().text = join_buttons[i+1].GetComponentInChildren<Text>().text;
 			
 		}
 		
@@ -844,9 +845,7 @@ public class GameControll : MonoBehaviour {
 					if(can_connect[i]){
 						if(Time.unscaledTime - last_connect[i] > 1.25f){
 							GoUp(i);
-							if(i != 0){
-								i--;
-							}
+							i--;
 						}
 					}
 				
@@ -1190,7 +1189,9 @@ public class GameControll : MonoBehaviour {
 			return;
 		}
 
-		if( !TerrainLoader.worlds_loaded.Contains(GetComponent<LevelData>().levels[level].world) ){
+		// The world checked is the one used below: story and capture take theirs, versus keeps the current one.
+		int world_ = !isFreePlay ? (isStoryPlay ? StoryData.instance.levels[MyPlayerPrefs.GetInt("StoryLevelCurrent")].world : 3) : !isVersus ? GetComponent<LevelData>().levels[level].world : world;
+		if( !TerrainLoader.worlds_loaded.Contains(world_) ){
 			DebugChat.addLine("Error at loading! Please restart the app!");
 			return;
 		}
@@ -1291,7 +1292,7 @@ public class GameControll : MonoBehaviour {
 				name_connect_ = name_connect_ + count_array[i].ToString();
 			}
 			
-			connection = connection.Replace(count + name_connect_, string.Empty);
+			connection = connection.Substring(count + 1);
 			
 			char[] version_array = connection.ToCharArray();
 			

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Networked projectile. Only the server resolves hits, and the projectile removes itself after 30
-/// s.
+/// Networked projectile. Only the server resolves hits, and only the server removes it after 30 s.
 /// </summary>
 public class ShotControll : MonoBehaviour 
 {
@@ -25,7 +24,7 @@ public class ShotControll : MonoBehaviour
 		// Lifetime counts scaled deltaTime, so pausing time pauses expiry.
 		time_now += Time.deltaTime;
 		
-		if ((time_now-time_started) > 30.0f)
+		if (!Network.isClient && (time_now-time_started) > 30.0f)
 		{
 			Network.Destroy(gameObject);
 			// The flag stops a second Network.Destroy or hit before the object is actually gone.

@@ -272,6 +272,22 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void HostingWaitsForTheWorldOfTheMode()
+	{
+		Host.Reset();
+		Scenes.Register();
+		// On the menu's first frame level 1's world 0 is loaded, but not capture's world 3.
+		Application.LoadLevel("LevelManager");
+		GameControll c = GameControll.gameControll;
+		c.name_field.text = "Ann";
+		c.StartServer();
+		Assert.False(GameControll.loading_server_client);
+		Host.Run(6);
+		c.StartServer();
+		Assert.True(GameControll.loading_server_client);
+	}
+
+	[Fact]
 	public void CaptureListShowsTimesLeft()
 	{
 		Host.Reset();
