@@ -1189,8 +1189,13 @@ public class GameControll : MonoBehaviour {
 			return;
 		}
 
-		// The world checked is the one used below: story and capture take theirs, versus keeps the current one.
-		int world_ = !isFreePlay ? (isStoryPlay ? StoryData.instance.levels[MyPlayerPrefs.GetInt("StoryLevelCurrent")].world : 3) : !isVersus ? GetComponent<LevelData>().levels[level].world : world;
+		// The world checked is the one chosen below; versus keeps the current one.
+		int world_ = world;
+		if(!isFreePlay){
+			world_ = isStoryPlay ? StoryData.instance.levels[MyPlayerPrefs.GetInt("StoryLevelCurrent")].world : 3;
+		}else if(!isVersus){
+			world_ = GetComponent<LevelData>().levels[level].world;
+		}
 		if( !TerrainLoader.worlds_loaded.Contains(world_) ){
 			DebugChat.addLine("Error at loading! Please restart the app!");
 			return;
