@@ -267,8 +267,7 @@ public class GameControll : MonoBehaviour {
 
 		// The local address is kept so that SetNewConnection can ignore this device's own
 		// broadcasts.
-		NetworkPlayer p = Network.player;
-		ipAddress = p.ipAddress;
+		ipAddress = Network.player.ipAddress;
 
         // Clears any connection left from the game this menu returned from.
         Network.Disconnect(0);
@@ -325,8 +324,6 @@ public class GameControll : MonoBehaviour {
 
 		scores_info_story.GetComponent<RectTransform>().sizeDelta = new Vector2(350, max_level_ * 60 + 60);
 
-		List<String> s = new List<String>();
-		
 		for(int i = 0; i < max_level_; i++){
 			Transform score;
 			if(i == 0){
@@ -385,7 +382,7 @@ public class GameControll : MonoBehaviour {
 
 		// Terrains are loaded only once per app run. The flag is static and outlives the scene.
 		if(!loaded_terrains){
-			GameObject go = (GameObject)(GameObject)Instantiate(Resources.Load("TerrainLoader"), Vector3.zero, Quaternion.identity);
+			GameObject go = (GameObject)Instantiate(Resources.Load("TerrainLoader"), Vector3.zero, Quaternion.identity);
 			go.GetComponent<TerrainLoader>().LoadWorlds_();
 		}
 
@@ -411,7 +408,7 @@ public class GameControll : MonoBehaviour {
 
 		Time.timeScale = 1.0f;
 		// A fixed step of 1/60 s, to match the 60 fps target set above.
-		Time.fixedDeltaTime = 0.0166666675f;
+		Time.fixedDeltaTime = 1f / 60f;
 
 		player_name = PlayerPrefs.GetString("player_name");
 		player_name = player_name.Trim();
@@ -693,14 +690,14 @@ public class GameControll : MonoBehaviour {
 			if(!back){
 				// A step of 1/12 per frame gives about 12 frames to black. The world is swapped
 				// while the screen is fully covered, then about 12 frames fade back in.
-				col += 0.083333336f;
+				col += 1f / 12f;
 				if(col > 1){
 					col = 1;
 					back = true;
 					ChangeWorld(world_);
 				}
 			}else{
-				col -= 0.083333336f;
+				col -= 1f / 12f;
 				if(col < 0){
 					col = 0;
 					go = false;
@@ -1241,7 +1238,7 @@ public class GameControll : MonoBehaviour {
 
 		ChangeWorld(world);
 		
-		GameObject go = (GameObject)Instantiate(Resources.Load("LevelLoader", typeof(GameObject))) as GameObject;
+		GameObject go = Instantiate(Resources.Load("LevelLoader", typeof(GameObject))) as GameObject;
 		go.GetComponent<LevelLoader>().LoadLevel("Gameroom");
 	}
 	
@@ -1284,20 +1281,20 @@ public class GameControll : MonoBehaviour {
 				return;
 			}
 			
-			int count = int.Parse(count_array[0].ToString());
+			int name_length = int.Parse(count_array[0].ToString());
 			
-			if(count_array.Length < count + 1){
+			if(count_array.Length < name_length + 1){
 				ip_to_connect = string.Empty;
 				return;
 			}
 			
 			string name_connect_ = string.Empty;
 			
-			for(int i = 1; i < count+1; i++){
+			for(int i = 1; i < name_length+1; i++){
 				name_connect_ = name_connect_ + count_array[i].ToString();
 			}
 			
-			connection = connection.Substring(count + 1);
+			connection = connection.Substring(name_length + 1);
 			
 			char[] version_array = connection.ToCharArray();
 			
@@ -1306,20 +1303,20 @@ public class GameControll : MonoBehaviour {
 				return;
 			}
 			
-			int count2 = int.Parse(version_array[0].ToString());
+			int version_length = int.Parse(version_array[0].ToString());
 			
-			if(version_array.Length < count2 + 1){
+			if(version_array.Length < version_length + 1){
 				ip_to_connect = string.Empty;
 				return;
 			}
 			
 			string bundle_version_connect_ = string.Empty;
 			
-			for(int i = 1; i < count2+1; i++){
+			for(int i = 1; i < version_length+1; i++){
 				bundle_version_connect_ = bundle_version_connect_ + version_array[i].ToString();
 			}
 			
-			connection = connection.Replace(count2 + bundle_version_connect_ + "A", string.Empty);
+			connection = connection.Replace(version_length + bundle_version_connect_ + "A", string.Empty);
 			
 			ip_to_connect = connection;
 			
@@ -1395,7 +1392,7 @@ public class GameControll : MonoBehaviour {
 		
 		ChangeWorld(world);
 
-		GameObject go = (GameObject)Instantiate(Resources.Load("LevelLoader", typeof(GameObject))) as GameObject;
+		GameObject go = Instantiate(Resources.Load("LevelLoader", typeof(GameObject))) as GameObject;
 		go.GetComponent<LevelLoader>().LoadLevel("Shop");
 	}
 
@@ -1444,7 +1441,7 @@ public class GameControll : MonoBehaviour {
 			
 			ChangeWorld(world);
 
-			GameObject go = (GameObject)Instantiate(Resources.Load("LevelLoader", typeof(GameObject))) as GameObject;
+			GameObject go = Instantiate(Resources.Load("LevelLoader", typeof(GameObject))) as GameObject;
 			// The scene name is built from the host's world number.
 			go.GetComponent<LevelLoader>().LoadLevel("World " + world);
                 
