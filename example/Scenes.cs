@@ -325,12 +325,12 @@ public static class Scenes
 		s.skins = new Transform[2];
 		for (int i = 0; i < s.skins.Length; i++)
 		{
-			s.skins[i] = Item("Skin" + i, p, s);
+			s.skins[i] = Item("Skin" + i, p, s, "100 Coins");
 		}
 		s.weapons = new Transform[3];
 		for (int i = 0; i < s.weapons.Length; i++)
 		{
-			s.weapons[i] = Item("Weapon" + i, p, s);
+			s.weapons[i] = Item("Weapon" + i, p, s, i == 2 ? "300 Coins" : "100 Coins");
 		}
 		s.damage_text = Upgrade("UpgradeDamage", p, () => s.UpgradeDamage(), out s.damage_image);
 		s.precision_text = Upgrade("UpgradePrecision", p, () => s.UpgradePrecision(), out s.precision_image);
@@ -362,9 +362,11 @@ public static class Scenes
 		Wake();
 	}
 
-	static Transform Item(string name, Transform parent, ShopControll s)
+	// An item's label shows its price until the shop marks it purchased.
+	static Transform Item(string name, Transform parent, ShopControll s, string price)
 	{
 		Transform t = Btn(name, parent, () => s.PurchaseWithID(name.ToLower())).transform;
+		t.GetComponentInChildren<Text>().text = price;
 		Add<Image>("ImageCurrent", t);
 		return t;
 	}
