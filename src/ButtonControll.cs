@@ -35,10 +35,10 @@ public class ButtonControll : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// diff is true when the knob was already at rest; a moving knob forces a redraw.
-		bool diff = position_current == position;
+		// A moving knob forces a redraw.
+		bool at_rest = position_current == position;
 		position_current = Vector2.Lerp(position_current, position, Time.unscaledDeltaTime*11f);
-		if (UpdateScreenSize() || GetInput() || !diff)
+		if (UpdateScreenSize() || GetInput() || !at_rest)
 		{
 			UpdateGUIPosition();
 		}
@@ -64,7 +64,7 @@ public class ButtonControll : MonoBehaviour {
 			return false;
 		}
 		
-		float a = pix_diameter/2f;
+		float radius = pix_diameter/2f;
 
 		bool move = false;
 
@@ -84,20 +84,20 @@ public class ButtonControll : MonoBehaviour {
 			float distnace = Vector2.Distance(InputControll.toVector2(my_touch[i]), centre);
 
 			// Only the first touch that began near enough claims the stick.
-			if (distnace_old < (width/2f - a - width/30f) && !isPressed)
+			if (distnace_old < (width/2f - radius - width/30f) && !isPressed)
 			{
 				isPressed = true;
 				if (!isStatic)
 				{
 					// Outside the pad radius the direction is clamped to length 1; inside it
 					// scales linearly.
-					if ( distnace > a)
+					if ( distnace > radius)
 					{
 						position = (InputControll.toVector2(my_touch[i]) - centre).normalized;
 					}
 					else
 					{
-						position = (InputControll.toVector2(my_touch[i]) - centre)/a;
+						position = (InputControll.toVector2(my_touch[i]) - centre)/radius;
 					}
 					move = true;
 				}

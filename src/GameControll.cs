@@ -352,30 +352,30 @@ public class GameControll : MonoBehaviour {
 
 		// Finds buttons named "ButtonLevel 1", "ButtonLevel 2", and so on, and stops at the first
 		// gap. Highscore keys are 0-based while button names are 1-based.
-		bool yes = true;
+		bool found = true;
 		int j = 1;
-		while(yes){
+		while(found){
 			GameObject button_ = GameObject.Find("ButtonLevel "+j);
 			if(button_ != null){
 				highscores_.Add(MyPlayerPrefs.GetInt("Highscore: "+(j-1)));
 				level_buttons.Add(button_.GetComponent<UnityEngine.UI.Button>());
 				level_buttons[level_buttons.Count - 1].GetComponentInChildren<UnityEngine.UI.Text>().text = "Level " + j + "\nSurvive! - " + GetComponent<LevelData>().levels[j-1].difficulty_text + "\nHighscore: " + highscores_[highscores_.Count - 1];
 			}else{
-				yes = false;
+				found = false;
 			}
 			j++;
 		}
 
-		yes = true;
+		found = true;
 		j = 1;
 		// World buttons are found the same way. Their count sets the versus scroll range in
 		// Update.
-		while(yes){
+		while(found){
 			GameObject button_ = GameObject.Find("ButtonWorld "+j);
 			if(button_ != null){
 				world_buttons.Add(button_.GetComponent<UnityEngine.UI.Button>());
 			}else{
-				yes = false;
+				found = false;
 			}
 			j++;
 		}
@@ -524,9 +524,9 @@ public class GameControll : MonoBehaviour {
 	/// A click that ends a drag of more than 8 pixels is ignored, so scrolling the carousel does
 	/// not select a button. isScript lets a selection made by the carousel itself through once.
 	/// </summary>
-	public void SetLevel(int level_, bool yes_){
+	public void SetLevel(int level_, bool force_){
 
-		if(!yes_ && !isScript && mouse_distance > 8){
+		if(!force_ && !isScript && mouse_distance > 8){
 			return;
 		}
 		
@@ -556,9 +556,9 @@ public class GameControll : MonoBehaviour {
 		level_buttons[level].colors = cb;
 	}
 
-	public void SetWorld(int world_, bool yes_){
+	public void SetWorld(int world_, bool force_){
 
-		if(!yes_ && !isScript && mouse_distance > 8){
+		if(!force_ && !isScript && mouse_distance > 8){
 			return;
 		}
 		
@@ -1323,13 +1323,13 @@ public class GameControll : MonoBehaviour {
 			// This device's own broadcast is ignored.
 			if(ip_to_connect != GameControll.ipAddress){
 				
-				bool yes = true;
+				bool is_new = true;
 				for(int i = 0; i < 6; i++){
 					
 					// A known host has its slot refreshed, which resets its 1.25 s timeout in
 					// Update.
 					if(ip_connect[i] == ip_to_connect){
-						yes = false;
+						is_new = false;
 						
 						can_connect[i] = true;
 						ip_connect[i] = ip_to_connect;
@@ -1344,14 +1344,14 @@ public class GameControll : MonoBehaviour {
 					
 				}
 				
-				if(yes){
+				if(is_new){
 					
 					// A new host takes the first free slot. When all 6 slots are taken, it is not
 					// listed.
 					for(int i = 0; i < 6; i++){
 						
-						if(!can_connect[i] && yes){
-							yes = false;
+						if(!can_connect[i] && is_new){
+							is_new = false;
 							
 							can_connect[i] = true;
 							ip_connect[i] = ip_to_connect;

@@ -52,32 +52,32 @@ public class MiniMap : MonoBehaviour
     /// </summary>
     void SearchNull()
     {
-        bool stop = true;
-        while (stop)
+        bool removed = true;
+        while (removed)
         {
-            stop = false;
+            removed = false;
             for (int i = 0; i < other_players.Count; i++)
             {
                 if (!other_players[i])
                 {
                     other_players.RemoveAt(i);
                     i = other_players.Count + 10;
-                    stop = true;
+                    removed = true;
                 }
             }
         }
 
-        stop = true;
-        while (stop)
+        removed = true;
+        while (removed)
         {
-            stop = false;
+            removed = false;
             for (int i = 0; i < bots.Count; i++)
             {
                 if (!bots[i])
                 {
                     bots.RemoveAt(i);
                     i = bots.Count + 10;
-                    stop = true;
+                    removed = true;
                 }
             }
         }

@@ -26,10 +26,10 @@ public class TerrainLoader : MonoBehaviour {
         DontDestroyOnLoad(worlds_parent);
 
         for (int i=0 ; i < GameControll.world_count;i++) {
-            GameObject instance1 = new GameObject();
-            instance1.name = "World" + i;
-            DontDestroyOnLoad(instance1);
-            instance1.transform.SetParent(worlds_parent.transform, true);
+            GameObject holder = new GameObject();
+            holder.name = "World" + i;
+            DontDestroyOnLoad(holder);
+            holder.transform.SetParent(worlds_parent.transform, true);
         }
 
         GameObject bottom = (GameObject)Instantiate(

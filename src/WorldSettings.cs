@@ -36,38 +36,38 @@ public class WorldSettings : MonoBehaviour {
 
 		if(edit_mode) {
 
-			bool a = true;
+			bool removed = true;
 			// Removes one destroyed marker, then restarts the scan, because RemoveAt shifts the
 			// later indices. Setting i past Count ends the for loop.
-			while(a) {
-				a = false;
+			while(removed) {
+				removed = false;
 				for (int i = 0; i < blue.Count; i++) {
 					if (!blue[i]) {
 						blue.RemoveAt (i);
 						i = blue.Count + 10;
-						a = true;
+						removed = true;
 					}
 				}
 			}
-			a = true;
-			while(a) {
-				a = false;
+			removed = true;
+			while(removed) {
+				removed = false;
 				for (int i = 0; i < green.Count; i++) {
 					if (!green[i]) {
 						green.RemoveAt (i);
 						i = green.Count + 10;
-						a = true;
+						removed = true;
 					}
 				}
 			}
-			a = true;
-			while(a) {
-				a = false;
+			removed = true;
+			while(removed) {
+				removed = false;
 				for (int i = 0; i < yellow.Count; i++) {
 					if (!yellow[i]) {
 						yellow.RemoveAt (i);
 						i = yellow.Count + 10;
-						a = true;
+						removed = true;
 					}
 				}
 			}
