@@ -50,7 +50,7 @@ public class BigExplosion : MonoBehaviour {
 
 		// An inactive copy is made now and woken when this one starts falling, so the effect
 		// repeats on its own.
-		clone = Instantiate(this.gameObject) as GameObject;
+		clone = Instantiate(this.gameObject);
 		clone.SetActive(false);
 		GetComponent<Rigidbody>().velocity = force;
 		y = transform.position.y;

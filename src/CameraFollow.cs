@@ -16,14 +16,14 @@ public class CameraFollow : MonoBehaviour {
 	private bool show_live = false;
 
 	public GameObject name_prefab;
-	private GameObject name;
+	private GameObject me_name;
 	
 	public List<GameObject> live_others = new List<GameObject>();
 	public List<GameObject> name_real = new List<GameObject>();
 
 	// Use this for initialization
 	void Start () {
-		live = Instantiate(live_prefab) as GameObject;
+		live = Instantiate(live_prefab);
 		live.SetActive(false);
 	}
 
@@ -47,7 +47,7 @@ public class CameraFollow : MonoBehaviour {
 				name_real.Add(p);
 				if (PlayerControll.player_real[i] == PlayerControll.me_gameObject)
 				{
-					name = p;
+					me_name = p;
 				}
 			}
 		}
@@ -133,12 +133,12 @@ public class CameraFollow : MonoBehaviour {
 		}
 		else
 		{
-			Color texture1 = live.transform.GetChild(0).GetComponent<GUITexture>().color;
-			Color texture2 = live.transform.GetChild(1).GetComponent<GUITexture>().color;
+			Color health_color = live.transform.GetChild(0).GetComponent<GUITexture>().color;
+			Color damage_color = live.transform.GetChild(1).GetComponent<GUITexture>().color;
 			// The blend factor is zero until a second has passed, then rises, so the fade starts
 			// one second after the change.
-			live.transform.GetChild(0).GetComponent<GUITexture>().color = Color.Lerp(texture1, new Color(0f, 1f, 0f, 0f), Time.unscaledTime - last_live_change - 1f);
-			live.transform.GetChild(1).GetComponent<GUITexture>().color = Color.Lerp(texture2, new Color(1f, 0f, 0f, 0f), Time.unscaledTime - last_live_change - 1f);
+			live.transform.GetChild(0).GetComponent<GUITexture>().color = Color.Lerp(health_color, new Color(0f, 1f, 0f, 0f), Time.unscaledTime - last_live_change - 1f);
+			live.transform.GetChild(1).GetComponent<GUITexture>().color = Color.Lerp(damage_color, new Color(1f, 0f, 0f, 0f), Time.unscaledTime - last_live_change - 1f);
 		}
 		
 		
@@ -179,7 +179,7 @@ public class CameraFollow : MonoBehaviour {
 		
 		while (live_others.Count < p.Count)
 		{
-			live_others.Add(Instantiate(live_prefab) as GameObject);
+			live_others.Add(Instantiate(live_prefab));
 			live_others[live_others.Count-1].transform.GetChild(0).GetComponent<GUITexture>().color = new Color(0f, 1f, 0f, 80f/255f);
 			live_others[live_others.Count-1].transform.GetChild(1).GetComponent<GUITexture>().color = new Color(1f, 0f, 0f, 60f/255f);
 		}

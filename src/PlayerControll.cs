@@ -234,8 +234,8 @@ public class PlayerControll : MonoBehaviour
                 value_ = (float) clip_size_current / (float) clip_size;
                 // During a reload the clip button shows reload progress instead of remaining ammo.
                 if (reload_time_current != reload_time) {
-                    value_ = Mathf.Lerp (currentRef, ((float) reload_time_current / (float) reload_time), Time.unscaledDeltaTime * 5f);
-                    value_ = (float) reload_time_current / (float) reload_time;
+                    value_ = Mathf.Lerp (currentRef, (reload_time_current / reload_time), Time.unscaledDeltaTime * 5f);
+                    value_ = reload_time_current / reload_time;
                 }
 
                 clip_size_manual.transform.GetChild(0).GetComponent<Image> ().fillAmount = value_;
@@ -285,8 +285,6 @@ public class PlayerControll : MonoBehaviour
                 // Shooting needs an active body and no reload in progress; a request made
                 // otherwise is dropped.
                 if (shot_start.gameObject.activeSelf && reload_time == reload_time_current) {
-                    shot_start = me_gameObject.transform.GetChild (0);
-
                     // Spread shifts the aim point on x and z; precision 12 gives up to ±0.115
                     // units.
                     float precision_ = precision / 104f;
@@ -498,21 +496,21 @@ public class PlayerControll : MonoBehaviour
 
     [RPC]
     public void SetPlayerAndName (NetworkViewID viewID, string ip_, string name_, bool loaded_, int weapon_, bool isTeam1_) {
-        GameObject temp = NetworkView.Find (viewID).gameObject;
-        if (temp) {
-            temp.name = "player: " + ip_;
+        GameObject player = NetworkView.Find (viewID).gameObject;
+        if (player) {
+            player.name = "player: " + ip_;
         }
         // Appended as a pair to keep both lists index-aligned; duplicates are not checked.
-        player_real.Add (temp);
+        player_real.Add (player);
         player_name.Add (name_);
 
         // The own character is left off the minimap. Outside free and story play, players not on
         // team 1 go to the bots list.
-        if (temp != me_gameObject) {
+        if (player != me_gameObject) {
             if (!GameControll.isFreePlay && !GameControll.isStoryPlay && !isTeam1_)
-                MiniMap.bots.Add (temp);
+                MiniMap.bots.Add (player);
             else
-                MiniMap.other_players.Add (temp);
+                MiniMap.other_players.Add (player);
         }
 
         // Latches true; nothing here sets it back to false.
