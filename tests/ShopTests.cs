@@ -115,7 +115,7 @@ public class ShopTests
         Click("GetCoins 100");
         Assert.Equal(10, s.coins);
         Assert.Contains("Purchase cancelled!", Chat());
-        Market.Complete(SniperAssets.COINS_100_PACK.ItemId);
+        SoomlaStore.CompletePurchase(SniperAssets.COINS_100_PACK.ItemId);
         Assert.Equal(110, MyPlayerPrefs.GetInt("Coins"));
         Assert.Empty(Host.Errors);
     }

@@ -1,6 +1,8 @@
 // Stand-in for the Soomla store (in-app billing). No market exists here, so every purchase is
-// answered unpaid: Buy reports it cancelled. Only a test's call to Complete reports one completed.
+// answered unpaid: BuyItem reports it cancelled. Only a test's call to CompletePurchase reports one
+// completed.
 using System;
+using System.Collections.Generic;
 
 namespace Soomla.Store
 {
@@ -19,10 +21,13 @@ namespace Soomla.Store
 		public PurchaseWithMarket(string productId, double price) { }
 	}
 
-	public class VirtualCurrencyPack
+	public class PurchasableVirtualItem
 	{
 		public string ItemId;
+	}
 
+	public class VirtualCurrencyPack : PurchasableVirtualItem
+	{
 		public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseWithMarket purchaseType)
 		{
 			ItemId = itemId;
@@ -33,29 +38,40 @@ namespace Soomla.Store
 
 	public class VirtualCategory { }
 
-	public static class Market
+	public static class StoreEvents
+	{
+		public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
+		public static Action<PurchasableVirtualItem> OnMarketPurchaseCancelled = delegate { };
+	}
+
+	public static class SoomlaStore
 	{
 		static IStoreAssets assets;
-		public static event Action<VirtualCurrencyPack> Completed, Cancelled;
 
 		public static void Initialize(IStoreAssets assets_)
 		{
 			assets = assets_;
 		}
 
-		public static void Buy(string itemId)
+		/// <summary>
+		/// The stand-in's own member, for tests only: reports the item's purchase completed.
+		/// </summary>
+		public static void CompletePurchase(string itemId)
 		{
-			Cancelled?.Invoke(Find(itemId));
+			StoreEvents.OnMarketPurchase(Find(itemId), string.Empty, new Dictionary<string, string>());
 		}
 
-		public static void Complete(string itemId)
-		{
-			Completed?.Invoke(Find(itemId));
-		}
-
-		static VirtualCurrencyPack Find(string itemId)
+		internal static PurchasableVirtualItem Find(string itemId)
 		{
 			return Array.Find(assets.GetCurrencyPacks(), p => p.ItemId == itemId);
+		}
+	}
+
+	public static class StoreInventory
+	{
+		public static void BuyItem(string itemId)
+		{
+			StoreEvents.OnMarketPurchaseCancelled(SoomlaStore.Find(itemId));
 		}
 	}
 }

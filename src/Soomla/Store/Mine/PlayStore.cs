@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Soomla.Store.Mine
 {
 	/// <summary>
@@ -15,9 +17,9 @@ namespace Soomla.Store.Mine
 				return;
 			}
 			isStarted = true;
-			Market.Completed += OnCompleted;
-			Market.Cancelled += OnCancelled;
-			Market.Initialize(new SniperAssets());
+			StoreEvents.OnMarketPurchase += OnCompleted;
+			StoreEvents.OnMarketPurchaseCancelled += OnCancelled;
+			SoomlaStore.Initialize(new SniperAssets());
 		}
 		
 		public static void BuyCoins(int coins_)
@@ -44,10 +46,10 @@ namespace Soomla.Store.Mine
 		static void Buy(VirtualCurrencyPack pack)
 		{
 			Ini();
-			Market.Buy(pack.ItemId);
+			StoreInventory.BuyItem(pack.ItemId);
 		}
 		
-		static void OnCompleted(VirtualCurrencyPack pack)
+		static void OnCompleted(PurchasableVirtualItem pack, string payload, Dictionary<string, string> extra)
 		{
 			if (pack == SniperAssets.FULL_VERSION_PACK)
 			{
@@ -67,7 +69,7 @@ namespace Soomla.Store.Mine
 			}
 		}
 		
-		static void OnCancelled(VirtualCurrencyPack pack)
+		static void OnCancelled(PurchasableVirtualItem pack)
 		{
 			DebugChat.addLine("Purchase cancelled!");
 		}
