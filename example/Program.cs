@@ -36,13 +36,13 @@ public static class Program
 		}
 	}
 
-	static void Run(string[] w)
+	static void Run(string[] words)
 	{
-		string rest = string.Join(" ", w, 1, w.Length - 1);
-		switch (w[0])
+		string rest = string.Join(" ", words, 1, words.Length - 1);
+		switch (words[0])
 		{
 			case "frames":
-				for (int i = int.Parse(w[1]); i > 0; i--)
+				for (int i = int.Parse(words[1]); i > 0; i--)
 				{
 					Host.Frame();
 					Chat();
@@ -75,23 +75,23 @@ public static class Program
 				}
 				break;
 			case "type":
-				go = Find(w[1]);
+				go = Find(words[1]);
 				if (go)
 				{
-					go.GetComponent<InputField>().text = string.Join(" ", w, 2, w.Length - 2);
+					go.GetComponent<InputField>().text = string.Join(" ", words, 2, words.Length - 2);
 				}
 				break;
 			case "set":
-				go = Find(w[1]);
+				go = Find(words[1]);
 				if (go)
 				{
-					go.GetComponent<Slider>().value = Number(w[2]);
+					go.GetComponent<Slider>().value = Number(words[2]);
 				}
 				break;
 			case "mouse":
-				Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
-				int button = w.Length > 4 ? int.Parse(w[4]) : 0;
-				if (w[3] == "down")
+				Input.mousePosition = new Vector3(Number(words[1]), Number(words[2]), 0f);
+				int button = words.Length > 4 ? int.Parse(words[4]) : 0;
+				if (words[3] == "down")
 				{
 					// A press outside the selected button deselects it, as in the engine.
 					EventSystem.current.currentSelectedGameObject = null;
@@ -103,7 +103,7 @@ public static class Program
 				}
 				break;
 			case "touch":
-				Touch touch = new Touch { fingerId = int.Parse(w[1]), position = new Vector2(Number(w[2]), Number(w[3])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), w[4], true) };
+				Touch touch = new Touch { fingerId = int.Parse(words[1]), position = new Vector2(Number(words[2]), Number(words[3])), phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), words[4], true) };
 				if (touch.phase == TouchPhase.Began)
 				{
 					EventSystem.current.currentSelectedGameObject = null;
@@ -113,7 +113,7 @@ public static class Program
 				Input.touches = touches.ToArray();
 				break;
 			case "key":
-				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w[2] == "down");
+				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");
 				break;
 			case "show":
 				go = Find(rest);
@@ -134,7 +134,7 @@ public static class Program
 				Console.WriteLine("scene: " + Application.loadedLevelName);
 				break;
 			default:
-				Console.WriteLine("unknown command: " + w[0]);
+				Console.WriteLine("unknown command: " + words[0]);
 				break;
 		}
 	}

@@ -24,7 +24,7 @@ public static class Scenes
 		Host.Scenes[First] = Intro;
 		Host.Scenes["LevelManager"] = Menu;
 		Host.Scenes["Gameroom"] = Game;
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < GameControll.world_count; i++)
 		{
 			Host.Scenes["World " + i] = Game;
 		}
@@ -195,7 +195,7 @@ public static class Scenes
 			int n = i;
 			Btn("ButtonLevel " + (i + 1), free, () => c.SetLevel(n));
 		}
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < GameControll.world_count; i++)
 		{
 			int n = i;
 			Btn("ButtonWorld " + (i + 1), free, () => c.SetWorld(n));

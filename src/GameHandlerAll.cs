@@ -90,8 +90,8 @@ public class GameHandlerAll : MonoBehaviour {
 			{
 				SpawnBot(true, SpawnPoint(true));
 			}
-			int bots2 = 3 + MyPlayerPrefs.GetInt("CaptureLevelCurrent");
-			for (int i = 0; i < bots2; i++)
+			int team2_bots = 3 + MyPlayerPrefs.GetInt("CaptureLevelCurrent");
+			for (int i = 0; i < team2_bots; i++)
 			{
 				SpawnBot(false, SpawnPoint(false));
 			}
@@ -204,16 +204,16 @@ public class GameHandlerAll : MonoBehaviour {
 	/// Wave k starts at spawn_times[k]; after the last one the last gap repeats.
 	/// </summary>
 	float NextWave () {
-		List<float> t = GameControll.spawn_times;
-		if (GameControll.wave_round < t.Count)
+		List<float> times = GameControll.spawn_times;
+		if (GameControll.wave_round < times.Count)
 		{
-			return t[GameControll.wave_round];
+			return times[GameControll.wave_round];
 		}
-		if (t.Count > 1)
+		if (times.Count > 1)
 		{
-			return time_game_old + t[t.Count - 1] - t[t.Count - 2];
+			return time_game_old + times[times.Count - 1] - times[times.Count - 2];
 		}
-		return time_game_old + t[0];
+		return time_game_old + times[0];
 	}
 
 	/// <summary>

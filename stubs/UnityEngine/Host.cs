@@ -99,10 +99,10 @@ namespace UnityEngine
                 if (!b.started && b.awoken && b.live) { b.started = true; Call(b, "Start"); }
         }
 
-        static void Each(string message, bool cameras = false)
+        static void Each(string message, bool camerasOnly = false)
         {
             foreach (var b in All<MonoBehaviour>())
-                if (b.started && b.live && (!cameras || b.go.GetComponent<Camera>() != null))
+                if (b.started && b.live && (!camerasOnly || b.go.GetComponent<Camera>() != null))
                     Call(b, message);
         }
 
